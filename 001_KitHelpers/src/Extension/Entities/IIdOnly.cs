@@ -1,0 +1,9 @@
+/*
+ * Entity exposing only a settable identifier of any type.
+ */
+namespace Kit.Helpers.Extension.Entities;
+
+public interface IIdOnly<TId>
+{
+    TId Id { get; set; }
+}

@@ -1,0 +1,10 @@
+/*
+ * Storage kinds for file content; Xml is 0 and Sqlite is 1.
+ */
+namespace Kit.Helpers.Repository;
+
+public enum ContentTypes
+{
+	Xml,
+	Sqlite
+}

@@ -1,0 +1,7 @@
+/*
+ * Declares an empty class with no members, usable as a filter type argument.
+ */
+namespace Kit.Helpers.Repository.Xml;
+
+public class NothingFilter
+{ }

@@ -1,0 +1,11 @@
+namespace Kit.Helpers
+{
+    /// <summary>
+    /// Описание модели для JsTree 
+    /// </summary>
+    [NeedToGenerateJsDoc]
+    public class RequirementTreeNodeModel : JsTreeNodeModel<RequirementNodeDataModel>
+    {
+
+    }
+}
