@@ -16,11 +16,11 @@ namespace Kit.Helpers
             var ex = exception;
             StringBuilder result = new StringBuilder();
             // A section is included only when every bit of its flag is present in settings. With
-            // neither section flag the result is an empty string, and Splitters alone adds
+            // neither section flag the result is an empty string, and ShowSeparators alone adds
             // nothing.
-            if (ExceptionToStringSettings.ExceptionText == (ExceptionToStringSettings.ExceptionText & settings))
+            if (ExceptionToStringSettings.ShowMessageAndInnerExceptionMessages == (ExceptionToStringSettings.ShowMessageAndInnerExceptionMessages & settings))
             {
-                if (ExceptionToStringSettings.Splitters == (ExceptionToStringSettings.Splitters & settings))
+                if (ExceptionToStringSettings.ShowSeparators == (ExceptionToStringSettings.ShowSeparators & settings))
                 {
                     result.AppendLine();
                     result.AppendLine(@"*********************** Exception Text ************************");
@@ -30,9 +30,9 @@ namespace Kit.Helpers
                 result.Append(ex);
             }
 
-            if (ExceptionToStringSettings.LoadedAssemblies == (ExceptionToStringSettings.LoadedAssemblies & settings))
+            if (ExceptionToStringSettings.ShowAssemblyInformation == (ExceptionToStringSettings.ShowAssemblyInformation & settings))
             {
-                if (ExceptionToStringSettings.Splitters == (ExceptionToStringSettings.Splitters & settings))
+                if (ExceptionToStringSettings.ShowSeparators == (ExceptionToStringSettings.ShowSeparators & settings))
                 {
                     result.AppendLine();
                     result.AppendLine();

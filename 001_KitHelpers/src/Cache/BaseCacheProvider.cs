@@ -4,7 +4,6 @@
  * locking. On a miss, a per-name lock object serializes the check, load and store steps, so
  * concurrent requests for the same name wait for one load instead of each running the loader.
  */
-using Kit.Helpers.Extensions;
 using Microsoft.Extensions.Caching.Memory;
 using System.Linq;
 

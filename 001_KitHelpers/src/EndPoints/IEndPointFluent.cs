@@ -3,7 +3,6 @@
  * namespaces and data tokens. Each call returns the covariant type parameter, so chains keep the
  * concrete builder type.
  */
-using Kit.Helpers.Exceptions;
 
 namespace Kit.Helpers.EndPoints;
 

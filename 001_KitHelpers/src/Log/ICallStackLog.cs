@@ -1,7 +1,6 @@
 /*
  * Builds a nested call log text, with levels and begin and end markers around each call.
  */
-using Kit.Helpers.Exceptions;
 
 namespace Kit.Helpers.Log;
 

@@ -6,7 +6,6 @@
  * update runs inside _lockService.Lock for its key.
  */
 using Kit.Helpers.Cache;
-using Kit.Helpers.Repository.Content;
 using Kit.Helpers.Service;
 using System;
 using System.Buffers;

@@ -3,7 +3,6 @@
  * the entity key. When no cache dictionary is available, the entity is loaded straight from the
  * document.
  */
-using Kit.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Web;

@@ -9,7 +9,6 @@
  */
 using Kit.Helpers.Repository.Converter;
 using Kit.Helpers.Repository.Xml.Exceptions;
-using Kit.Linq.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

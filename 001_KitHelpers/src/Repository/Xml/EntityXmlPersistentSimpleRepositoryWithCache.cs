@@ -4,7 +4,6 @@
  * Items. GetFromCache looks up or loads an entity under a lock, and the Get override builds the
  * key from the document's guid attribute and the entity key.
  */
-using Kit.Core.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Web;
