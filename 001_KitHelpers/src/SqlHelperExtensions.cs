@@ -92,10 +92,12 @@ public static class SqlHelperExtensions
     /// <summary>
     /// Expects the reader positioned on the metadata result set. For Default it reads nothing.
     /// </summary>
-    internal static void ProcessExtraSelect<TEntity>(this IDataReader reader, INpgsqlNameTranslator translator, IList<TEntity> selectResult, SelectType extraSelectType = SelectType.Default)
+    internal static void ProcessExtraSelect<TEntity>(this IDataReader reader, INpgsqlNameTranslator translator, IList<TEntity> selectResult, SelectType extraSelectType = SelectType.Default, IDataRecordSpecified? record = null)
     {
 
-        var dataReaderWithTranslator = new DataRecordSpecified(reader, translator);
+        // An engine whose values need converting (SQLite stores every integer as long) passes its
+        // own record over the same reader.
+        var dataReaderWithTranslator = record ?? new DataRecordSpecified(reader, translator);
         switch (extraSelectType)
         {
             case SelectType.Page:

@@ -91,13 +91,15 @@ namespace Kit.Helpers.Repository
 
                     return fileContent;
                 }
-                finally
+                catch
                 {
-                    // Удаляем временный фаил для работы
+                    // Удаляем временный фаил для работы, если загрузка не удалась; иначе он
+                    // принадлежит вызывающему, как и у GetContentDataDefault
                     if (File.Exists(fileContent.ConnectionString.Value))
                     {
                         File.Delete(fileContent.ConnectionString.Value);
                     }
+                    throw;
                 }
             });
         }

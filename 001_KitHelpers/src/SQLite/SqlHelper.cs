@@ -464,7 +464,7 @@ namespace Kit.Helpers.SQLite {
 
                         idr.NextResult();
                     }
-                    idr.ProcessExtraSelect(Translator, lst, extraSelectType);
+                    idr.ProcessExtraSelect(Translator, lst, extraSelectType, record);
                 }
 
                 return lst;
