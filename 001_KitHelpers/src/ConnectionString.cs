@@ -31,7 +31,7 @@ namespace Kit.Helpers
             switch (this.Type)
             {
                 case ConnectionStringType.Postgres:
-                    DatabaseConnection = new Npgsql.NpgsqlConnection(Value.CreateSQLiteConnectionString("ReadWrite"));
+                    DatabaseConnection = new Npgsql.NpgsqlConnection(Value);
                     (DatabaseConnection as Npgsql.NpgsqlConnection)!.Open();
                     break;
                 case ConnectionStringType.SQLite:
