@@ -1,6 +1,6 @@
 /*
  * Implements the cache provider over IMemoryCache. Every name is lowercased before it is read,
- * written or removed, and prefix removal uses the reflected key list.
+ * written or removed, and prefix removal uses the cache's key list.
  */
 using Microsoft.Extensions.Caching.Memory;
 using System.Collections;
@@ -45,9 +45,9 @@ public class MemoryCacheProvider : BaseCacheProvider, IHttpCacheProvider
             List<string> remove = new List<string>();
             // Matching keys are collected first and removed afterwards, so the cache is not
             // changed while its keys are being enumerated.
-            foreach (DictionaryEntry key in _memoryCache.GetKeys())
+            foreach (var key in _memoryCache.GetKeys())
             {
-                var keyString = key.Key.ToString();
+                var keyString = key.ToString();
                 if (keyString.StartsWith(cacheName))
                 {
                     remove.Add(keyString);

@@ -1,8 +1,10 @@
 /*
  * Keeps pending log entries in memory, keyed by Guid, in a static concurrent dictionary. When
  * enabled, Log stores a LoggerItems record and returns a LoggerKey, and disposing that key calls
- * Commit. Commit works out the entry's duration and removes the entry. When the "LogDb" IsRun
- * setting is false, or Configure has not run, keys carry Guid.Empty and nothing is stored.
+ * Commit. Commit works out the entry's duration, removes the entry and stores it in the
+ * logger_items table of the "LogDb" ConnectionString database (PostgreSQL), which the same command
+ * creates when it is missing. When the "LogDb" IsRun setting is false, or Configure has not run,
+ * keys carry Guid.Empty and nothing is stored.
  */
 using System;
 using System.Collections.Concurrent;
@@ -87,6 +89,14 @@ namespace Kit.Helpers.Log
 
         private static bool _isRun;
 
+        private const string _createIfNotExists =
+            "create table if not exists logger_items (id bigserial primary key, session_key text, log_message_type integer not null, " +
+            "date_created timestamp with time zone not null, target text, action text, message text, duration double precision not null); ";
+
+        private const string _insert =
+            "insert into logger_items (session_key, log_message_type, date_created, target, action, message, duration) " +
+            "values (:_session_key, :_log_message_type, :_date_created, :_target, :_action, :_message, :_duration); ";
+
         #endregion
 
         #region Methods
@@ -97,8 +107,8 @@ namespace Kit.Helpers.Log
         /// <param name="configuration"></param>
         public static void Configure(IConfiguration configuration)
         {
-            _connectionString = "";
             var configurationHelper = new ConfigurationHelper(configuration, "LogDb");
+            _connectionString = configurationHelper.GetAppSettingValue("ConnectionString", false);
             // _isRun starts as false, so before Configure runs, Log always returns empty keys.
             _isRun = configurationHelper.GetAppSettingValue("IsRun").TryParseToBool();
         }
@@ -142,6 +152,8 @@ namespace Kit.Helpers.Log
                 // the current UTC time when finishDate is null.
                 double dur = ((finishDate ?? DateTime.UtcNow) - item.DateCreated).TotalMilliseconds;
                 _items.TryRemove(key.Key, out item);
+                item.Duration = dur;
+                Save(item);
             }
         }
 
@@ -155,9 +167,37 @@ namespace Kit.Helpers.Log
 
         public static void Commit(string sessionKey, LogMessageType type, string target, string action, DateTime dateTime, Dictionary<string, long> logs)
         {
+            if (!_isRun) return;
+            // One row per timing: its key is the message and its value the duration.
             foreach (var key in logs)
             {
+                Save(new LoggerItems
+                {
+                    SessionKey = sessionKey,
+                    LogMessageType = type,
+                    DateCreated = dateTime,
+                    Target = target,
+                    Action = action,
+                    Message = key.Key,
+                    Duration = key.Value
+                });
             }
+        }
+
+        private static void Save(LoggerItems item)
+        {
+            new ConnectionString { Type = ConnectionStringType.Postgres, Value = _connectionString }
+                .PrepareExecute(_createIfNotExists + _insert)
+                .AsSqlText()
+                .WithStrictSyntax()
+                .AddParameter("SessionKey", item.SessionKey)
+                .AddParameter("LogMessageType", (int)item.LogMessageType)
+                .AddParameter("DateCreated", item.DateCreated)
+                .AddParameter("Target", item.Target)
+                .AddParameter("Action", item.Action)
+                .AddParameter("Message", item.Message)
+                .AddParameter("Duration", item.Duration)
+                .ExecuteNonQuery();
         }
 
         #endregion

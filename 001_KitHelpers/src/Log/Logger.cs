@@ -1,9 +1,10 @@
 /*
  * Static file logger with optional email alerts for errors. Configure reads the "Log" section to
- * get the folder, the mail flag and the recipients, and it must run before logging because these
- * fields are set nowhere else. Log appends a UTC-stamped line with a Russian type label to a file
- * per UTC day. When mailing is on, error entries are also emailed to every recipient. LogError
- * writes a header and a trace, and never sends mail.
+ * get the folder, the mail flag, the recipients and the SMTP server (SmtpHost, and SmtpPort with 25
+ * when missing), and it must run before logging because these fields are set nowhere else. Log
+ * appends a UTC-stamped line with a Russian type label to a file per UTC day. When mailing is on,
+ * error entries are also emailed to every recipient. LogError writes a header and a trace, and
+ * never sends mail.
  */
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,10 @@ namespace Kit.Helpers.Log
 
         private static bool _isSendEmail;
 
+        private static string _smtpHost;
+
+        private static int _smtpPort;
+
         #endregion
 
         #region Methods
@@ -51,6 +56,8 @@ namespace Kit.Helpers.Log
 
             _isSendEmail = configurationHelper.GetAppSettingValue("IsSendMail").TryParseToBool();
             _emailas = configurationHelper.GetAppSettingValue("Emails");
+            _smtpHost = configurationHelper.GetAppSettingValue("SmtpHost", false);
+            _smtpPort = configurationHelper.GetAppSettingValue("SmtpPort", false).TryParseToInt32(25);
         }
 
         public static string GetCurrentFullFileName()
@@ -166,7 +173,7 @@ namespace Kit.Helpers.Log
                 }
             }
 
-            using (var client = new SmtpClient())
+            using (var client = new SmtpClient(_smtpHost, _smtpPort))
             {
                 foreach (var message in emailasListMail)
                 {
