@@ -6,12 +6,6 @@ using netDumbster.smtp;
 
 namespace Kit.Tests;
 
-/// <summary>
-/// Logger and LoggerDB are static, so their tests run one after another in this collection.
-/// </summary>
-[CollectionDefinition("static loggers", DisableParallelization = true)]
-public class StaticLoggers { }
-
 [Collection("static loggers")]
 public class LoggingTests : IDisposable
 {

@@ -101,7 +101,10 @@ namespace Kit.Helpers.Repository.Xml
         {
             var guid = db.DocumentElement.GetValueAttribute("guid", string.Empty);
             string cacheKey = "{0}_{1}".ApplyFormat(guid, key);
-            return default;
+            return GetFromCache(
+                cacheKey,
+                () => base.Get(db, key, filter)
+                );
         }
 
         #endregion get
