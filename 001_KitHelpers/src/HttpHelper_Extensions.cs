@@ -194,6 +194,12 @@ namespace Kit.Helpers
 
         public static void WriteStream(this HttpResponse response, Stream stream, string fileName, string contentType = null)
         {
+            // Sent as the file-path overload below sends a file, and copied to the end before
+            // returning.
+            response.Clear();
+            response.ContentType = string.IsNullOrWhiteSpace(contentType) ? "application/octet-stream" : contentType;
+            response.Headers.Add("Content-Disposition", "attachment; filename=" + fileName);
+            stream.CopyToAsync(response.Body).GetAwaiter().GetResult();
         }
         public static void WriteStream(this HttpResponse response, string filePath, string fileName, string contentType = null)
         {

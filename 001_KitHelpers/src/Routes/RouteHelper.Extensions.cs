@@ -138,9 +138,10 @@ namespace Kit.Helpers.Routes
         }
 
         /// <summary>
-        /// RouteData-GetBaseRoute
+        /// RouteData-GetBaseRoute: the route that matched the request, found among the routers
+        /// recorded in the context's route data.
         /// </summary>
-        public static RouteBase GetBaseRoute(this ControllerContext context) => GetBaseRoute(context);
+        public static RouteBase GetBaseRoute(this ControllerContext context) => context.RouteData.Routers.OfType<RouteBase>().FirstOrDefault()!;
 
         /// <summary>
         /// RouteData: forbidForReadonly
