@@ -211,7 +211,7 @@ namespace Kit.Helpers
             // The attachment disposition makes browsers download the file under fileName instead
             // of displaying it.
             response.Headers.Add("Content-Disposition", "attachment; filename=" + fileName);
-            response.SendFileAsync(filePath);
+            response.SendFileAsync(filePath).GetAwaiter().GetResult();
         }
 
         public static string ReadAuthHeader(this IHeaderDictionary headers)
