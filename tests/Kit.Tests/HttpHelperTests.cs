@@ -45,6 +45,7 @@ public class HelpersController : Controller
     public ContentResult TextKind() => Content(HttpContext.NeedResponseJsonResult().ToString());
     public JsonResult Success() => this.JsonSuccess(7);
     public JsonResult Failure() => this.JsonError("bad", "trace", "/login");
+    public ContentResult Layout() { var model = this.FillLayoutModel(new LayoutModel()); return Content($"{model.HttpContext == HttpContext}|{model.ControllerContext == ControllerContext}"); }
     public ContentResult Links() => Content(Url.ActionWithExtraData("Status", "Helpers") + "|" + Url.ActionWithExtraData<HelpersController>(c => c.Success));
     public ViewResult Form()
     {
@@ -83,6 +84,7 @@ public class HttpHelperTests : IDisposable
                 .JsonAction("success", c => c.Success)
                 .JsonAction("failure", c => c.Failure)
                 .ContentAction("links", c => c.Links)
+                .ContentAction("layout", c => c.Layout)
                 .ViewAction("form", c => c.Form),
             services => services.AddDistributedMemoryCache().AddSession(),
             app =>
@@ -185,6 +187,7 @@ public class HttpHelperTests : IDisposable
         Assert.Equal("{\"successMessage\":7}", await Text("/success"));
         Assert.Equal("{\"errorMessage\":\"bad\",\"errorStackTrace\":\"trace\",\"redirectUrl\":\"/login\"}", await Text("/failure"));
 
+        Assert.Equal("True|True", await Text("/layout"));
         Assert.Equal("/status?eventNameIframe=ev|/success?eventNameIframe=ev", await Text("/links?eventNameIframe=ev"));
         Kit.Helpers.UrlHelperExtensions.FuncGetUserToken = () => "tok";
         Assert.Equal("/status?userToken=tok|/success?userToken=tok", await Text("/links"));

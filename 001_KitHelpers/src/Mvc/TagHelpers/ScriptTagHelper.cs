@@ -36,11 +36,12 @@ namespace Kit.Helpers.Mvc.TagHelpers
         public ScriptTagHelper(IWebHostEnvironment hostingEnvironment, TagHelperMemoryCacheProvider cacheProvider, IFileVersionProvider fileVersionProvider, HtmlEncoder htmlEncoder, JavaScriptEncoder javaScriptEncoder, IUrlHelperFactory urlHelperFactory) : base(hostingEnvironment, cacheProvider, fileVersionProvider, htmlEncoder, javaScriptEncoder, urlHelperFactory)
         {
         }
-        public override void Process(TagHelperContext context, TagHelperOutput output)
+        public override async Task ProcessAsync(TagHelperContext context, TagHelperOutput output)
         {
             // The base runs first, so any version stamp or extra script markup it produces is
-            // already present and gets rewritten too.
-            base.Process(context, output);
+            // already present and gets rewritten too. The framework's script helper does its work
+            // in ProcessAsync, so that is the method extended here.
+            await base.ProcessAsync(context, output);
             if (NeedPrependDomain && (HttpContext != null))
             {
                 var rootUrl = HttpContext.GetRootUrl();
