@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds the solution and runs every test against a throwaway PostgreSQL 15 cluster on 127.0.0.1.
+# Builds the solution (both parts, the tests and the example) and runs every test against a throwaway PostgreSQL 15 cluster on 127.0.0.1.
 # The cluster's connection string reaches the tests as KIT_TEST_POSTGRES; the cluster is stopped
 # and removed whatever the result.
 set -euo pipefail
@@ -29,4 +29,5 @@ trap stop EXIT
     -o "-c listen_addresses=127.0.0.1 -p $port -k $data" start >/dev/null
 
 export KIT_TEST_POSTGRES="Host=127.0.0.1;Port=$port;Username=postgres;Database=postgres"
-dotnet test "$root/Kit.slnx" "$@"
+dotnet build "$root/Kit.slnx"
+dotnet test "$root/Kit.slnx" --no-build "$@"
