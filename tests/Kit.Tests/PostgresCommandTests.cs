@@ -126,5 +126,6 @@ insert into item (name, price) values ('first', 1.5), ('second', 2.5);
         ((IDisposable)sqlite.DatabaseConnection!).Dispose();
 
         Assert.Throws<NotImplementedException>(() => new ConnectionString().CreateAndOpenConnection());
+        Assert.Equal(Path.Combine(AppContext.BaseDirectory, "data/x.db"), new ConnectionString { Value = "~/data/x.db" }.Value);
     }
 }

@@ -37,7 +37,7 @@ public class UtilityTests
     }
 
     [Fact]
-    public void CollectionsDatesAndStrings()
+    public void CollectionsAndDates()
     {
         var dictionary = new Dictionary<string, int> { ["a"] = 1 };
         Assert.Equal(1, dictionary.GetByKey("a"));
@@ -45,24 +45,21 @@ public class UtilityTests
         Assert.Equal("1, 2, 3", new[] { 1, 2, 3 }.Join(", "));
         Assert.Equal(new[] { 3, 3, 3, 1 }, Enumerable.Range(0, 10).GetPages(3).Select(p => p.Count()));
         Assert.True(((List<int>?)null)!.IsNullOrEmpty());
+        Assert.Equal(("март", "марта"), (3.ToMonthName(), 3.ToMonthNamea()));
+        Assert.Throws<ArgumentOutOfRangeException>(() => 13.ToMonthName());
+        Assert.True(5.InRange(5, 6));
+        Assert.Equal(new[] { 0, 1, 4 }, 3.Select(i => i * i));
+        Assert.Equal(("true", "false"), (true.ToJsString(), false.ToJsString()));
+
+        var stream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("abc"));
+        Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", stream.ComputeHash<SHA256>());
+        Assert.Equal(0, stream.Position);
+        Assert.Equal("abc"u8.ToArray(), stream.ReadFromStream());
 
         Assert.Equal(1000, new DateTime(1970, 1, 1, 0, 0, 1, DateTimeKind.Utc).ToJavaScriptMilliseconds());
         Assert.Equal(new DateTime(2026, 3, 4), new DateTime(2026, 3, 4, 15, 30, 0).GetClearTime());
         var week = new DateTime(2024, 12, 18).GetInfoWeek();
         Assert.Equal((51, new DateTime(2024, 12, 16), new DateTime(2024, 12, 23)), (week.NumberOfYear, week.StartDate, week.EndDate));
-
-        Assert.Equal("", ((string?)null).AddSufixIsNotEmpty("."));
-        Assert.Equal("a.", "a".AddSufixIsNotEmpty("."));
-        Assert.Equal("abc", "a-b-c".Remove("-"));
-        Assert.Equal(DayOfWeek.Friday, "friday".ParseToEnum<DayOfWeek>(true));
-        Assert.Throws<ArgumentException>(() => "someday".ParseToEnum<DayOfWeek>(true));
-        Assert.Equal("text/css", "site.css".GetMimeType());
-        Assert.Equal("application/octet-stream", "file.unknownext".GetMimeType());
-        Assert.Equal(1.5m, "1.5".TryParseToDecimal(0));
-        Assert.Equal(9, "x".TryParseToInt32(9));
-        Assert.Null("".TryParseToInt32Nulable());
-        Assert.Equal(Path.Combine(AppContext.BaseDirectory, "data/x.db"), "~/data/x.db".ServerMapPath());
-        Assert.Equal("Host=h", "Host=h".ServerMapPath());
     }
 
     [Fact]
