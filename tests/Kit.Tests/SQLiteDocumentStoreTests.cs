@@ -43,6 +43,7 @@ public class SQLiteDocumentStoreTests : IDisposable
         var versions = new SQLiteVersionRepository().Select((FileContentSqlite)content).ToDictionary(x => x.Type, x => x.Version);
         Assert.Equal(new Dictionary<string, long> { ["sqlite_all"] = 1, ["sqlite_fileservice"] = 1 }, versions);
         Assert.Equal(0, Count(content, "select count(*) from procedures"));
+        Assert.Equal(0, _repository.GetRowVersion(content));
 
         Db(content).PrepareExecute("insert into note (text) values ('first')").AsSqlText().WithStrictSyntax().ExecuteNonQuery();
         _versionService.SetRowVersion((FileContentSqlite)content, 7);

@@ -44,9 +44,10 @@ namespace Kit.Helpers.SQLite
 
         public static TValue Convert<TValue>(object value)
         {
-            // A null value throws here, and a DBNull value matches no entry, so it is returned as
-            // is.
-            var valueType = value.GetType();
+            // A null value (a scalar query that found no row) and a DBNull value match no entry,
+            // so they are returned as they are: null for a reference type, as the PostgreSQL
+            // helper's cast gives.
+            var valueType = value?.GetType();
             var targetType = typeof(TValue);
 
             // Types must match exactly, so a nullable target such as int? finds no entry.
