@@ -7,8 +7,8 @@ namespace Kit.Tests;
 public class StaticLoggers { }
 
 /// <summary>
-/// HttpContextCore and ItemLogEventManager are static: tests that configure or subscribe to them
-/// run one after another in this collection.
+/// HttpContextCore, ItemLogEventManager and the route catalogue (ControllerMethods, filled by
+/// every host the tests start) are static: tests that use them run one after another here.
 /// </summary>
 [CollectionDefinition("static web state", DisableParallelization = true)]
 public class StaticWebState { }

@@ -40,6 +40,7 @@ public class PlainApiController : ControllerBase
     public IActionResult Act() => new OkObjectResult("api act");
 }
 
+[Collection("static web state")]
 public class RouteTests : IDisposable
 {
     private readonly IHost _host;

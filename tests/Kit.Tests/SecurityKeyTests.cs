@@ -13,6 +13,7 @@ public class GuardedController : Controller
     public ContentResult Open() => Content("open");
 }
 
+[Collection("static web state")]
 public class SecurityKeyTests : IDisposable
 {
     private readonly IHost _host;

@@ -14,6 +14,7 @@ public class TagsController : Controller
     }
 }
 
+[Collection("static web state")]
 public class TagHelperTests : IDisposable
 {
     private readonly TempFolder _folder = new();
