@@ -54,13 +54,13 @@ public static class SystemStringExtensionMethods {
     #region TryParseTo
 
     public static int TryParseToInt32(this string? value) => value.TryParseToInt32(default);
-    public static int TryParseToInt32(this string? value, int @default) => int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : @default;
+    public static int TryParseToInt32(this string? value, int @default) => value.TryParseToInt32Nulable() ?? @default;
     public static int? TryParseToInt32Nulable(this string? value) => int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : null;
 
-    public static long TryParseToInt64(this string? value) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : default;
+    public static long TryParseToInt64(this string? value) => value.TryParseToInt64Nulable() ?? default;
     public static long? TryParseToInt64Nulable(this string? value) => long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : null;
 
-    public static ulong TryParseToUInt64(this string? value) => ulong.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : default;
+    public static ulong TryParseToUInt64(this string? value) => value.TryParseToUInt64Nulable() ?? default;
     public static ulong? TryParseToUInt64Nulable(this string? value) => ulong.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : null;
 
     public static short TryParseToShort(this string? value) => short.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : default;
@@ -71,14 +71,14 @@ public static class SystemStringExtensionMethods {
     public static bool TryParseToBool(this string? value, bool @default) => bool.TryParse(value, out var result) ? result : @default;
 
     public static Guid TryParseToGuid(this string? value) => value.TryParseToGuid(default);
-    public static Guid TryParseToGuid(this string? value, Guid @default) => Guid.TryParse(value, out var result) ? result : @default;
+    public static Guid TryParseToGuid(this string? value, Guid @default) => value.TryParseToGuidNulable() ?? @default;
     public static Guid? TryParseToGuidNulable(this string? value) => value.TryParseToGuidNulable(null);
     public static Guid? TryParseToGuidNulable(this string? value, Guid? @default) => Guid.TryParse(value, out var result) ? result : @default;
 
-    public static decimal TryParseToDecimal(this string? value, decimal @default) => decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var result) ? result : @default;
+    public static decimal TryParseToDecimal(this string? value, decimal @default) => value.TryParseToDecimalNulable() ?? @default;
     public static decimal? TryParseToDecimalNulable(this string? value) => decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var result) ? result : null;
 
-    public static double TryParseToDouble(this string? value, double @default) => double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result) ? result : @default;
+    public static double TryParseToDouble(this string? value, double @default) => value.TryParseToDoubleNulable() ?? @default;
     public static double? TryParseToDoubleNulable(this string? value) => double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result) ? result : null;
 
     /// <summary>
