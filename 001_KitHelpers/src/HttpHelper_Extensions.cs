@@ -196,12 +196,16 @@ namespace Kit.Helpers
         {
             // Sent as the file-path overload below sends a file, and copied to the end before
             // returning.
-            response.Clear();
-            response.ContentType = string.IsNullOrWhiteSpace(contentType) ? "application/octet-stream" : contentType;
-            response.Headers.Add("Content-Disposition", "attachment; filename=" + fileName);
+            response.PrepareAttachment(fileName, contentType);
             stream.CopyToAsync(response.Body).GetAwaiter().GetResult();
         }
         public static void WriteStream(this HttpResponse response, string filePath, string fileName, string contentType = null)
+        {
+            response.PrepareAttachment(fileName, contentType);
+            response.SendFileAsync(filePath).GetAwaiter().GetResult();
+        }
+
+        private static void PrepareAttachment(this HttpResponse response, string fileName, string contentType)
         {
             // https://stackoverflow.com/questions/40496070/example-for-httpresponse-setting-the-filename-for-a-download-in-net-core-1-0
 
@@ -211,7 +215,6 @@ namespace Kit.Helpers
             // The attachment disposition makes browsers download the file under fileName instead
             // of displaying it.
             response.Headers.Add("Content-Disposition", "attachment; filename=" + fileName);
-            response.SendFileAsync(filePath).GetAwaiter().GetResult();
         }
 
         public static string ReadAuthHeader(this IHeaderDictionary headers)
