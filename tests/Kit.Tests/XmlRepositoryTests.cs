@@ -2,6 +2,7 @@ using System.Xml;
 using Kit.Helpers;
 using Kit.Helpers.Repository.Converter;
 using Kit.Helpers.Repository.Xml;
+using Kit.Helpers.Repository.Xml.Exceptions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -33,7 +34,7 @@ public class XmlRepositoryTests
         return new[] { persistent.ModifyElement(null!, "Title", book.Title) };
     }
 
-    private class Books(string? after) : EntityXmlPersistentSimpleRepository<Book, Guid, BookFilter, int>(after!, null!, "Library/Books", "Book", new BookConverter())
+    private class Books(string? after, string? intermediate = null) : EntityXmlPersistentSimpleRepository<Book, Guid, BookFilter, int>(after!, intermediate!, "Library/Books", "Book", new BookConverter())
     {
         protected override IEnumerable<ItemLog> SetPersistentFromEntity(XmlDocument db, XmlNode persistent, Book entity) => Write(persistent, entity);
     }
@@ -86,10 +87,9 @@ public class XmlRepositoryTests
         Assert.Equal(new[] { "first" }, page.Select(x => x.Title));
 
         first.Title = "renamed";
-        first.RowVersion = 3;
         var logs = books.Update(db, first).ToList();
         Assert.Equal((ItemLogTypes.Update, "first", "renamed"), (logs.Single().Type, logs.Single().ValueOld, logs.Single().ValueNew));
-        Assert.Equal((4, "renamed"), (books.Get(db, first.Id).RowVersion, books.Get(db, first.Id).Title));
+        Assert.Equal((1, "renamed"), (books.Get(db, first.Id).RowVersion, books.Get(db, first.Id).Title));
 
         books.Delete(db, first.Id);
         Assert.False(books.Exists(db, first.Id));
@@ -132,6 +132,7 @@ public class XmlRepositoryTests
         {
             chapter.Title = "two";
             chapters.Update(db, chapter);
+            chapter.RowVersion = 1;
             chapters.Update(db, chapter);
         }
         finally
@@ -142,6 +143,47 @@ public class XmlRepositoryTests
         Assert.Equal(42, raised[0].Item1);
         Assert.Equal(ItemLogTypes.Update, raised[0].Item2.Single().Type);
         Assert.Equal(ItemLogTypes.None, raised[1].Item2.Single().Type);
+    }
+
+    [Fact]
+    public void UpdateRefusesAnEntityReadBeforeAnotherUpdate()
+    {
+        var db = Library();
+        var books = new Books(null);
+        books.Insert(db, NewBook("first", 1));
+        var stale = books.Get(db, NewBook("", 1).Id);
+        var fresh = books.Get(db, NewBook("", 1).Id);
+        fresh.Title = "fresh";
+        books.Update(db, fresh);
+        stale.Title = "stale";
+        Assert.Throws<RowVersionException>(() => books.Update(db, stale));
+        Assert.Equal((1, "fresh"), (books.Get(db, stale.Id).RowVersion, books.Get(db, stale.Id).Title));
+
+        db.SelectSingleNode("/Library/Book")!.SetElementValue("Chapters", "");
+        var chapters = new Chapters(null, "Chapters");
+        var chapter = NewBook("one", 2);
+        chapters.Insert(db, chapter);
+        chapters.Update(db, chapter);
+        Assert.Throws<RowVersionException>(() => chapters.Update(db, chapter));
+    }
+
+    [Fact]
+    public void WithAnIntermediateElementWhatInsertPlacedIsFound()
+    {
+        var db = Library();
+        var books = new Books(null, "Shelf");
+        var book = NewBook("shelved", 1);
+        books.Insert(db, book);
+        Assert.Equal("shelved", books.Get(db, book.Id).Title);
+        Assert.Equal(1, books.Count(db, new BookFilter()));
+
+        db.SelectSingleNode("/Library/Book")!.SetElementValue("Chapters", "");
+        var chapters = new Chapters("Volume", "Chapters");
+        var chapter = NewBook("in volume", 2);
+        chapters.Insert(db, chapter);
+        Assert.NotNull(db.SelectSingleNode("/Library/Book/Chapters/Volume/Chapter"));
+        Assert.Equal("in volume", chapters.Get(db, chapter.Id).Title);
+        Assert.Equal("in volume", chapters.Select(db, new BookFilter { RootKey = RootId }).Single().Title);
     }
 
     [Fact]

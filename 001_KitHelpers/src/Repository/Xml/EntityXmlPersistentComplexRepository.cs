@@ -171,14 +171,14 @@ public abstract class EntityXmlPersistentComplexRepository<TEntity, TKey, TRootK
         IEnumerable<ItemLog> logs = null;
         if (OnUpdating(db, root, entity))
         {
-            var version = entity.RowVersion;
+            var version = root.GetValueAttributeInt32("rowVersion");
             if (version != entity.RowVersion)
                 throw new RowVersionException("Данные были изменены версии записи не совпадают");
 
             logs = SetPersistentFromEntity(db, root, entity);
 
-            // Runs after SetPersistentFromEntity and is derived from the entity, not from the
-            // stored attribute: RowVersion 3 is written as rowVersion "4".
+            // Written after SetPersistentFromEntity from the stored value, which the entity's
+            // RowVersion has matched: stored rowVersion "3" becomes "4".
             root.SetAttributeValue("rowVersion", (++version).ToString());
 
             OnUpdated(db, root, entity, logs);

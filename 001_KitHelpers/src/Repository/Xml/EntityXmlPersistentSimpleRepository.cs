@@ -1,6 +1,7 @@
 /*
  * Stores, finds and changes entities kept as elements under a single parent node of an
- * XmlDocument. Lookups build an XPath from _path and _elementName that matches the guid attribute,
+ * XmlDocument. Lookups build an XPath from _path, the intermediate _rootElementName when set, and
+ * _elementName that matches the guid attribute,
  * and retry with the key upper-cased. Insert fills a new element through the abstract
  * SetPersistentFromEntity, gates it with OnInserting and places it after the last node matched by
  * _elementsAfterPostion or else first. Update fills the existing element, writes an incremented
@@ -140,7 +141,7 @@ public abstract class EntityXmlPersistentSimpleRepository<TEntity, TKey, TFilter
 
     private XmlNodeList SelectNodesByKey(XmlDocument db, TKey key)
     {
-        var path = _path + "/" + _elementName;
+        var path = _path + "/" + (string.IsNullOrEmpty(_rootElementName) ? "" : _rootElementName + "/") + _elementName;
         if (!path.StartsWith("/"))
         {
             path = "//" + path;
@@ -218,14 +219,14 @@ public abstract class EntityXmlPersistentSimpleRepository<TEntity, TKey, TFilter
         IEnumerable<ItemLog> logs = null;
         if (OnUpdating(db,root,entity))
         {
-            var version = entity.RowVersion;
+            var version = root.GetValueAttributeInt32("rowVersion");
             if (version != entity.RowVersion)
                 throw new RowVersionException("Данные были изменены версии записи не совпадают");
 
             logs =  SetPersistentFromEntity(db, root, entity);
 
-            // Written after SetPersistentFromEntity and based on the entity's value, so RowVersion
-            // 3 becomes rowVersion "4".
+            // Written after SetPersistentFromEntity from the stored value, which the entity's
+            // RowVersion has matched: stored rowVersion "3" becomes "4".
             root.SetAttributeValue("rowVersion", (++version).ToString());
 
             OnUpdated(db, root, entity);

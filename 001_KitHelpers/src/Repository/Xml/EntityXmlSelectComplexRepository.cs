@@ -1,7 +1,7 @@
 /*
  * Selects XML entity nodes in three narrowing steps: find the element whose guid attribute matches
- * the filter's root key, optionally step into a named intermediate child, then descend to the
- * parent container and list the entity elements under it. It extends the simple select repository
+ * the filter's root key, descend to the parent container, optionally step into a named
+ * intermediate child, and list the entity elements under it. It extends the simple select repository
  * and overrides only how the query is built. Filtering, conversion, paging and counting are
  * inherited from the base and run unchanged on the narrowed node set. Both guid lookups try the
  * key text as given and then in upper case.
@@ -89,9 +89,14 @@ public abstract class EntityXmlSelectComplexRepository<TEntity, TFilter, TKey, T
     /// <returns>Список нод</returns>
     protected virtual XmlNodeList SelectNodesByKey(XmlDocument db, TKey key)
     {
-        // Builds the XPath from the element name, prefixing the path when one is set; for example,
-        // path "Libraries" and element "Library" give "Libraries/Library".
+        // Builds the XPath from the element name, prefixing the intermediate element and the path
+        // when they are set; for example, path "Libraries" and element "Library" give
+        // "Libraries/Library".
         string xpath = _elementName ?? "";
+        if (!string.IsNullOrEmpty(_rootElementName))
+        {
+            xpath = _rootElementName + "/" + xpath;
+        }
         if (!string.IsNullOrWhiteSpace(_path))
         {
             xpath = _path + "/" + xpath;
@@ -132,23 +137,6 @@ public abstract class EntityXmlSelectComplexRepository<TEntity, TFilter, TKey, T
         // first search returns null.
         XmlNode? root = document.SelectSingleNode("//*[@guid=\"{0}\"]".ApplyFormat(key!.ToString())) 
             ?? document.SelectSingleNode("//*[@guid=\"{0}\"]".ApplyFormat(key.ToString()!.ToUpper()));
-
-        // When an intermediate element name is configured, the root is replaced by its child of
-        // that name. If that child is absent it is created and appended, so this lookup can change
-        // the document.
-        if (!string.IsNullOrEmpty(_rootElementName))
-        {
-            XmlNode? subRoot = root!.SelectSingleNode(_rootElementName!);
-            if (subRoot == null)
-            {
-                // The element is created by the root's own document so it can be appended under
-                // the root.
-                subRoot = root.OwnerDocument!.CreateElement(_rootElementName!);
-                root.AppendChild(subRoot);
-            }
-
-            root = subRoot;
-        }
         #endregion
 
         return root;
