@@ -96,6 +96,17 @@ public class SQLiteCommandTests : IDisposable
     }
 
     [Fact]
+    public void TimeValuesReadBackAsTheDriverWritesThem()
+    {
+        _db.PrepareExecute("create table slot (span text, at text); insert into slot values (:span, :at)").AsSqlText().WithStrictSyntax()
+            .AddParameter("span", TimeSpan.FromHours(1.5)).AddParameter("at", new TimeOnly(9, 30)).ExecuteNonQuery();
+        var read = _db.PrepareExecute<(TimeSpan, TimeOnly)>("select span, at from slot").AsSqlText().WithStrictSyntax()
+            .AddConverter((r, list) => list.Add((r.Get<TimeSpan>("span"), r.Get<TimeOnly>("at"))))
+            .ExecuteSelectMany();
+        Assert.Equal((TimeSpan.FromHours(1.5), new TimeOnly(9, 30)), read.Single());
+    }
+
+    [Fact]
     public void StrToIntJsonArrWorksInsideSql()
     {
         string Call(string? input, string? delimiter) => _db.PrepareExecute("select str_to_int_json_arr(:input, :delimiter)").AsSqlText().WithStrictSyntax()

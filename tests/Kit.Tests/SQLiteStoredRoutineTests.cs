@@ -37,6 +37,22 @@ public class SQLiteStoredRoutineTests : IDisposable
         Assert.Equal("given|2.25|n", Row(2));
     }
 
+    [Fact]
+    public void RealDefaultIsReadWithADotWhateverTheCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+        try
+        {
+            _db.PrepareExecute("ItemAdd").AddParameter("Id", 3).ExecuteNonQuery();
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal("it's|1.5|NULL", Row(3));
+    }
+
     [Theory]
     [InlineData("bad_undeclared", ":id integer", "select :id, :other", "parameter not declared: :other")]
     [InlineData("bad_type", ":id varchar", "select :id", "parameter ':id': invalid type (varchar)")]

@@ -35,8 +35,8 @@ namespace Kit.Helpers.SQLite
             new ConverterItem(typeof(sbyte), typeof(long), (value) => System.Convert.ToSByte(value)),
             new ConverterItem(typeof(float), typeof(double), (value) => System.Convert.ToSingle(value)),
             new ConverterItem(typeof(string), typeof(string), (value) => value.ToString()),
-            new ConverterItem(typeof(TimeOnly), typeof(string), (value) => TimeOnly.ParseExact(value.ToString(),"HH:mm:ss.fffffff", System.Globalization.CultureInfo.InvariantCulture,System.Globalization.DateTimeStyles.None)),
-            new ConverterItem(typeof(TimeSpan), typeof(string), (value) => TimeSpan.ParseExact(value.ToString(),"d.hh:mm:ss.fffffff", System.Globalization.CultureInfo.InvariantCulture)),
+            new ConverterItem(typeof(TimeOnly), typeof(string), (value) => TimeOnly.ParseExact(value.ToString(),"HH:mm:ss.FFFFFFF", System.Globalization.CultureInfo.InvariantCulture,System.Globalization.DateTimeStyles.None)),
+            new ConverterItem(typeof(TimeSpan), typeof(string), (value) => TimeSpan.ParseExact(value.ToString(),"c", System.Globalization.CultureInfo.InvariantCulture)),
             new ConverterItem(typeof(ushort), typeof(long), (value) => System.Convert.ToUInt16(value)),
             new ConverterItem(typeof(uint), typeof(long), (value) => System.Convert.ToUInt32(value)),
             new ConverterItem(typeof(ulong), typeof(long), (value) => System.Convert.ToUInt64(value))

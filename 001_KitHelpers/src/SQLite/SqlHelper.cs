@@ -177,7 +177,7 @@ namespace Kit.Helpers.SQLite {
                                 break;
 
                             case SqliteType.Real:
-                                par.DefaultValueParsed = double.Parse(par.DefaultValue);
+                                par.DefaultValueParsed = double.Parse(par.DefaultValue, System.Globalization.CultureInfo.InvariantCulture);
                                 break;
 
                             case SqliteType.Text:
