@@ -25,21 +25,21 @@ public static class SystemDateTimeExtensionMethods {
     }
 
     /// <summary>
-    /// Представляет дату и время в формате dd.MM.yyyy hh:mm
+    /// Представляет дату и время в формате dd.MM.yyyy HH:mm
     /// </summary>
     /// <param name="dt"></param>
     /// <returns></returns>
     public static string ToStringDateTimeRus(this DateTime dt) {
-        return dt.ToString("dd.MM.yyyy hh:mm");
+        return dt.ToString("dd.MM.yyyy HH:mm");
     }
 
     /// <summary>
-    /// Представляет время в формате hh:mm:ss
+    /// Представляет время в формате HH:mm:ss
     /// </summary>
     /// <param name="dt"></param>
     /// <returns></returns>
     public static string ToStringTimeRus(this DateTime dt) {
-        return dt.ToString("hh:mm:ss");
+        return dt.ToString("HH:mm:ss");
     }
 
 
@@ -171,10 +171,10 @@ public static class SystemDateTimeExtensionMethods {
         => value.ToString("yyyy.MM.dd");
 
     /// <summary>
-    /// Получает строку в формате dd.MM.yyyy hh:mm:ss.
+    /// Получает строку в формате dd.MM.yyyy HH:mm:ss.
     /// </summary>
     public static string ToStringDMYHMS(this DateTime value)
-        => value.ToString("dd.MM.yyyy hh:mm:ss");
+        => value.ToString("dd.MM.yyyy HH:mm:ss");
 
 
 
@@ -191,7 +191,7 @@ public static class SystemDateTimeExtensionMethods {
         => value == null ? string.Empty : value.Value.ToShortDateStringUniversal();
 
     /// <summary>
-    /// Получает строку в формате dd.MM.yyyy hh:mm:ss.
+    /// Получает строку в формате dd.MM.yyyy HH:mm:ss.
     /// </summary>
     public static string ToStringDMYHMS(this DateTime? value)
         => value == null ? string.Empty : value.Value.ToStringDMYHMS();
@@ -219,14 +219,11 @@ public static class SystemDateTimeExtensionMethods {
         // Monday therefore get the last week number of the previous year.
         info.NumberOfYear = calendar.GetWeekOfYear(value, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
 
-        DateTime firstDayOfYear = new DateTime(value.Year, 1, 1);
-        // Steps back from 1 January by its DayOfWeek minus one, with DayOfWeek counting Sunday as
-        // 0. A Wednesday 1 January (3) moves back two days to the Monday before it.
-        DateTime mondayFistWeek = firstDayOfYear.AddDays(-((int)new DateTime(value.Year, 1, 1).DayOfWeek - 1));
-        // StartDate adds whole weeks to that Monday, and EndDate lies seven days later, on the
-        // Monday after the week.
-        info.StartDate = mondayFistWeek.AddDays((info.NumberOfYear - 1) * 7);
-        info.EndDate = mondayFistWeek.AddDays(info.NumberOfYear * 7);
+        // StartDate steps back from the value's own day to the Monday of its week, with DayOfWeek
+        // counting Sunday as 0: a Wednesday (3) moves back two days. EndDate lies seven days
+        // later, on the Monday after the week.
+        info.StartDate = value.Date.AddDays(-(((int)value.DayOfWeek + 6) % 7));
+        info.EndDate = info.StartDate.AddDays(7);
 
         return info;
     }

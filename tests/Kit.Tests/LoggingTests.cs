@@ -114,6 +114,23 @@ public class LoggingTests : IDisposable
     }
 
     [Fact]
+    public void CallStackLogDbStoresItsFullTimeInTheUnitOfItsParts()
+    {
+        var connectionString = PostgresDatabase.CreateSchema("logdb_" + Guid.NewGuid().ToString("N")[..8]);
+        double Duration(string message) => Convert.ToDouble(PostgresDatabase.Scalar(connectionString, $"select duration from logger_items where message = '{message}'"));
+
+        LoggerDB.Configure(Config(("LogDb:IsRun", "true"), ("LogDb:ConnectionString", connectionString)));
+        using (var calls = new CallStackLogDB("session", LogMessageType.Debug, "orders", "list"))
+        {
+            calls.BeginCall("query");
+            Thread.Sleep(40);
+            calls.EndCall();
+        }
+        Assert.InRange(Duration("00001 query"), 40, 1000);
+        Assert.InRange(Duration("Full Time"), Duration("00001 query") - 1, 1000);
+    }
+
+    [Fact]
     public void LoggerDbStoresCommittedEntriesOnlyWhileRunning()
     {
         var connectionString = PostgresDatabase.CreateSchema("logdb_" + Guid.NewGuid().ToString("N")[..8]);

@@ -63,6 +63,21 @@ public class UtilityTests
     }
 
     [Fact]
+    public void RussianTimesUseTheTwentyFourHourClock()
+    {
+        var evening = new DateTime(2025, 3, 12, 21, 5, 7);
+        Assert.Equal(("12.03.2025 21:05", "21:05:07", "12.03.2025 21:05:07"), (evening.ToStringDateTimeRus(), evening.ToStringTimeRus(), evening.ToStringDMYHMS()));
+    }
+
+    [Fact]
+    public void WeekDatesHoldTheValueInAYearNotStartingOnMonday()
+    {
+        var week = new DateTime(2025, 3, 12, 21, 5, 7).GetInfoWeek();
+        Assert.Equal((10, new DateTime(2025, 3, 10), new DateTime(2025, 3, 17)), (week.NumberOfYear, week.StartDate, week.EndDate));
+        Assert.Equal(new DateTime(2024, 12, 30), new DateTime(2025, 1, 3).GetInfoWeek().StartDate);
+    }
+
+    [Fact]
     public void JsonAndAesRoundTrip()
     {
         var json = new { Name = "Имя", Count = 2 }.ToJSON(enableCyrillic: true);

@@ -1,8 +1,8 @@
 /*
- * A CallStackLog that, when disposed, adds a "Full Time" entry holding the whole milliseconds
- * elapsed since construction (UTC). It then passes every timing, together with the session key,
- * type, target and action, to LoggerDB.Commit; the commit happens once, and only through
- * Dispose().
+ * A CallStackLog that, when disposed, adds a "Full Time" entry holding the whole microseconds
+ * elapsed since construction (UTC), the unit of the other entries. It then passes every timing,
+ * together with the session key, type, target and action, to LoggerDB.Commit; the commit happens
+ * once, and only through Dispose().
  */
 using System.Collections.Concurrent;
 
@@ -52,7 +52,7 @@ namespace Kit.Helpers.Log
                 {
                     // TryAdd leaves any existing "Full Time" entry as it is. ToDictionary hands
                     // Commit a snapshot copy rather than the live concurrent dictionary.
-                    Logs.TryAdd("Full Time", Convert.ToInt64((DateTime.UtcNow - _dateCreated).TotalMilliseconds));
+                    Logs.TryAdd("Full Time", Convert.ToInt64((DateTime.UtcNow - _dateCreated).TotalMicroseconds));
                     LoggerDB.Commit(_sessionKey, _type, _target, _action, _dateCreated, Logs.ToDictionary(x => x.Key, x => x.Value));
                 }
                 // The flag stops repeated Dispose calls from committing the same timings again.

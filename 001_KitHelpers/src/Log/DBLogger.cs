@@ -168,7 +168,8 @@ namespace Kit.Helpers.Log
         public static void Commit(string sessionKey, LogMessageType type, string target, string action, DateTime dateTime, Dictionary<string, long> logs)
         {
             if (!_isRun) return;
-            // One row per timing: its key is the message and its value the duration.
+            // One row per timing: its key is the message and its value, in microseconds, the
+            // duration, stored in milliseconds like the entries of Log.
             foreach (var key in logs)
             {
                 Save(new LoggerItems
@@ -179,7 +180,7 @@ namespace Kit.Helpers.Log
                     Target = target,
                     Action = action,
                     Message = key.Key,
-                    Duration = key.Value
+                    Duration = key.Value / 1000d
                 });
             }
         }
