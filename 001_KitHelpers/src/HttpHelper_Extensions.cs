@@ -213,8 +213,10 @@ namespace Kit.Helpers
             // Without a content type, the file is sent as a generic binary stream.
             response.ContentType = string.IsNullOrWhiteSpace(contentType) ? "application/octet-stream" : contentType;
             // The attachment disposition makes browsers download the file under fileName instead
-            // of displaying it.
-            response.Headers.Add("Content-Disposition", "attachment; filename=" + fileName);
+            // of displaying it; the header carries both the plain and the encoded file name.
+            var disposition = new Microsoft.Net.Http.Headers.ContentDispositionHeaderValue("attachment");
+            disposition.SetHttpFileName(fileName);
+            response.Headers.Add("Content-Disposition", disposition.ToString());
         }
 
         public static string ReadAuthHeader(this IHeaderDictionary headers)

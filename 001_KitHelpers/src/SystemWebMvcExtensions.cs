@@ -54,7 +54,7 @@ namespace Kit.Helpers
                 {
                     Value = valueSelector(i) != null ? valueSelector(i).ToString() : string.Empty,
                     Text = textSelector(i) != null ? textSelector(i).ToString() : string.Empty,
-                    Selected = disabled(i)
+                    Disabled = disabled(i)
                 });
         }
 

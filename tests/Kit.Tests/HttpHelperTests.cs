@@ -37,6 +37,7 @@ public class HelpersController : Controller
     public ContentResult Lookup() => Content($"{Request.GetUserToken()}|{Request.GetCabinetId()}|{Request.GetValue("v")}|{Request.TryGetEventNameIFrame() ?? "-"}");
     public ContentResult ReadJson() => Content(Request.TryReadJsonModel<FormModel>().Name);
     public EmptyResult FileDownload() { Response.WriteStream(TempFile, "report.txt"); return new EmptyResult(); }
+    public EmptyResult NamedDownload() { Response.WriteStream(TempFile, "отчёт 2024.csv"); return new EmptyResult(); }
     public EmptyResult StreamDownload() { Response.WriteStream(new MemoryStream(Encoding.UTF8.GetBytes("stream body")), "data.bin", "text/plain"); return new EmptyResult(); }
     public EmptyResult Status() { Response.WriteStatus(HttpStatusCode.Conflict, "conflict"); return new EmptyResult(); }
     [WebException]
@@ -77,6 +78,7 @@ public class HttpHelperTests : IDisposable
                 .ContentAction("read-json", c => c.ReadJson)
                 .EmptyAction("file", c => c.FileDownload)
                 .EmptyAction("stream", c => c.StreamDownload)
+                .EmptyAction("named", c => c.NamedDownload)
                 .EmptyAction("status", c => c.Status)
                 .ContentAction("broken", c => c.Broken)
                 .JsonAction("json-kind", c => c.JsonKind)
@@ -163,7 +165,7 @@ public class HttpHelperTests : IDisposable
         var file = await Send("/file");
         Assert.Equal("file body", await file.Content.ReadAsStringAsync());
         Assert.Equal("application/octet-stream", file.Content.Headers.ContentType!.MediaType);
-        Assert.Equal("attachment; filename=report.txt", file.Content.Headers.ContentDisposition!.ToString());
+        Assert.Equal(("attachment", "report.txt"), (file.Content.Headers.ContentDisposition!.DispositionType, file.Content.Headers.ContentDisposition.FileName));
 
         var stream = await Send("/stream");
         Assert.Equal("stream body", await stream.Content.ReadAsStringAsync());
@@ -177,6 +179,20 @@ public class HttpHelperTests : IDisposable
 
         var css = await Send("/site.css");
         Assert.Equal(("body{}", "public, max-age=3600"), (await css.Content.ReadAsStringAsync(), css.Headers.CacheControl!.ToString()));
+    }
+
+    [Fact]
+    public async Task ADownloadKeepsANonAsciiFileName()
+    {
+        var named = await Send("/named");
+        Assert.Equal((HttpStatusCode.OK, "отчёт 2024.csv"), (named.StatusCode, named.Content.Headers.ContentDisposition!.FileNameStar));
+    }
+
+    [Fact]
+    public void DisabledSelectListItemsAreDisabledAndNotSelected()
+    {
+        var list = new[] { (Id: 1, Name: "one"), (Id: 2, Name: "two") }.ToSelectList(x => x.Id, x => x.Name, x => x.Id == 2);
+        Assert.Equal(new[] { (false, false), (true, false) }, list.Select(x => (x.Disabled, x.Selected)));
     }
 
     [Fact]
