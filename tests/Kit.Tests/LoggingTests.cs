@@ -114,27 +114,11 @@ public class LoggingTests : IDisposable
     }
 
     [Fact]
-    public void CallStackLogDbStoresItsFullTimeInTheUnitOfItsParts()
-    {
-        var connectionString = PostgresDatabase.CreateSchema("logdb_" + Guid.NewGuid().ToString("N")[..8]);
-        double Duration(string message) => Convert.ToDouble(PostgresDatabase.Scalar(connectionString, $"select duration from logger_items where message = '{message}'"));
-
-        LoggerDB.Configure(Config(("LogDb:IsRun", "true"), ("LogDb:ConnectionString", connectionString)));
-        using (var calls = new CallStackLogDB("session", LogMessageType.Debug, "orders", "list"))
-        {
-            calls.BeginCall("query");
-            Thread.Sleep(40);
-            calls.EndCall();
-        }
-        Assert.InRange(Duration("00001 query"), 40, 1000);
-        Assert.InRange(Duration("Full Time"), Duration("00001 query") - 1, 1000);
-    }
-
-    [Fact]
     public void LoggerDbStoresCommittedEntriesOnlyWhileRunning()
     {
         var connectionString = PostgresDatabase.CreateSchema("logdb_" + Guid.NewGuid().ToString("N")[..8]);
         long Rows(string where = "true") => Convert.ToInt64(PostgresDatabase.Scalar(connectionString, "select count(*) from logger_items where " + where));
+        double Duration(string message) => Convert.ToDouble(PostgresDatabase.Scalar(connectionString, $"select duration from logger_items where message = '{message}'"));
 
         LoggerDB.Configure(Config(("LogDb:IsRun", "true"), ("LogDb:ConnectionString", connectionString)));
         var started = DateTime.UtcNow.AddSeconds(-2);
@@ -144,10 +128,14 @@ public class LoggingTests : IDisposable
         using (var calls = new CallStackLogDB("session", LogMessageType.Debug, "orders", "list"))
         {
             calls.BeginCall("query");
+            Thread.Sleep(40);
             calls.EndCall();
         }
         Assert.Equal(1, Rows("action = 'list' and message = '00001 query'"));
         Assert.Equal(1, Rows("action = 'list' and message = 'Full Time' and log_message_type = " + (int)LogMessageType.Debug));
+        // Both the call and the whole span are stored in milliseconds.
+        Assert.InRange(Duration("00001 query"), 40, 1000);
+        Assert.InRange(Duration("Full Time"), Duration("00001 query") - 1, 1000);
 
         LoggerDB.Configure(Config(("LogDb:IsRun", "false"), ("LogDb:ConnectionString", connectionString)));
         var key = LoggerDB.Log("session", LogMessageType.Info, "orders", "off", "not stored");

@@ -150,14 +150,14 @@ public class XmlRepositoryTests
     {
         var db = Library();
         var books = new Books(null);
-        books.Insert(db, NewBook("first", 1));
-        var stale = books.Get(db, NewBook("", 1).Id);
-        var fresh = books.Get(db, NewBook("", 1).Id);
+        var id = books.Insert(db, NewBook("first", 1));
+        var stale = books.Get(db, id);
+        var fresh = books.Get(db, id);
         fresh.Title = "fresh";
         books.Update(db, fresh);
         stale.Title = "stale";
         Assert.Throws<RowVersionException>(() => books.Update(db, stale));
-        Assert.Equal((1, "fresh"), (books.Get(db, stale.Id).RowVersion, books.Get(db, stale.Id).Title));
+        Assert.Equal((1, "fresh"), (books.Get(db, id).RowVersion, books.Get(db, id).Title));
 
         db.SelectSingleNode("/Library/Book")!.SetElementValue("Chapters", "");
         var chapters = new Chapters(null, "Chapters");
