@@ -1,11 +1,11 @@
 /*
  * Holds a connection string value and an engine type, and can open and keep a live connection for
  * that engine. The connection is stored as object, so callers cast it to the engine's connection
- * class.
+ * class. Dispose, or opening a new connection, closes the one held before.
  */
 namespace Kit.Helpers
 {
-    public class ConnectionString : IConnectionString
+    public class ConnectionString : IConnectionString, IDisposable
     {
         private string _value = string.Empty;
 
@@ -28,6 +28,7 @@ namespace Kit.Helpers
         {
             // Undefined or any other type throws NotImplementedException, so Type must be set
             // before this is called.
+            (this.DatabaseConnection as IDisposable)?.Dispose();
             switch (this.Type)
             {
                 case ConnectionStringType.Postgres:
@@ -41,6 +42,13 @@ namespace Kit.Helpers
                 default:
                     throw new NotImplementedException();
             }
+        }
+
+        public void Dispose()
+        {
+            (this.DatabaseConnection as IDisposable)?.Dispose();
+            this.DatabaseConnection = null;
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>

@@ -50,7 +50,9 @@ namespace Kit.Helpers
                 context.Response.Cookies.Delete(key);
             }
 
-            var cookieOptions = new CookieOptions { Expires = expires };
+            // DateTime.MaxValue becomes DateTimeOffset.MaxValue, since read as local time west of
+            // UTC it lies past the last offset date.
+            var cookieOptions = new CookieOptions { Expires = expires == DateTime.MaxValue ? DateTimeOffset.MaxValue : expires };
 
             context.Response.Cookies.Append(key, value, cookieOptions);
         }

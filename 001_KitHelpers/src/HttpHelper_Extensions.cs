@@ -235,7 +235,7 @@ namespace Kit.Helpers
             // The status is set before any body bytes are written, because writing the body starts
             // the response.
             response.StatusCode = (int)statusCode;
-            response.Body.WriteAsync(bytes, 0, bytes.Length);
+            response.Body.WriteAsync(bytes, 0, bytes.Length).GetAwaiter().GetResult();
         }
 
         public static void WriteError(this HttpResponse response, string message)

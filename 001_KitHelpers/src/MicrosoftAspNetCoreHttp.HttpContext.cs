@@ -22,7 +22,8 @@ namespace Kit.Helpers
             // Every loaded assembly is scanned for a type whose name matches the controller route
             // value plus "Controller", ignoring case. For example, controller=Worker finds
             // WorkerController. The first match stops the search, and the action is then looked up
-            // by its exact public method name.
+            // by its exact public method name; of overloads such as a GET and a POST action, the
+            // first public one is taken.
             if (!string.IsNullOrEmpty(controllerName) && !string.IsNullOrEmpty(actionName))
             {
                 // Находим сборку, в которой находится контроллер
@@ -32,7 +33,7 @@ namespace Kit.Helpers
                     if (controllerType != null)
                     {
                         // Используем рефлексию для получения метода контроллера по имени
-                        method = controllerType.GetMethod(actionName);
+                        method = controllerType.GetMethods().FirstOrDefault(m => m.Name == actionName);
                         break;
                     }
                 }

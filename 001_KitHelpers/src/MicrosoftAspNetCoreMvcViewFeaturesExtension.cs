@@ -26,11 +26,11 @@ namespace Kit.Helpers
         {
             ArgumentNullException.ThrowIfNull(expression, nameof(expression));
 
-            // Only the last member name is used. So m => m.Address.City looks up the ModelState
-            // entry "City", not "Address.City".
+            // The whole member path is used, with the view's html field prefix in front. So
+            // m => m.Address.City looks up the ModelState entry "Address.City".
             var memberName = GetMemberName(expression);
 
-            var modelState = htmlHelper.ViewData.ModelState[memberName];
+            var modelState = htmlHelper.ViewData.ModelState[htmlHelper.ViewData.TemplateInfo.GetFullHtmlFieldName(memberName)];
             // A field with no ModelState entry is treated as Unvalidated.
             var validationState = modelState?.ValidationState ?? ModelValidationState.Unvalidated;
 
@@ -50,23 +50,26 @@ namespace Kit.Helpers
 
 
         /// <summary>
-        /// Accepts a direct member access, or one wrapped in a conversion such as the Convert node
-        /// that appears when TResult is object. Anything else, such as a method call, throws
-        /// ArgumentException.
+        /// Accepts a member access, or one wrapped in a conversion such as the Convert node that
+        /// appears when TResult is object, and gives its dotted path. Anything else, such as a
+        /// method call, throws ArgumentException.
         /// </summary>
         private static string GetMemberName<TModel, TResult>(Expression<Func<TModel, TResult>> expression)
         {
             if (expression.Body is MemberExpression memberExpression)
             {
-                return memberExpression.Member.Name;
+                return GetMemberPath(memberExpression);
             }
 
             if (expression.Body is UnaryExpression unaryExpression && unaryExpression.Operand is MemberExpression operand)
             {
-                return operand.Member.Name;
+                return GetMemberPath(operand);
             }
 
             throw new ArgumentException("Выражение должно представлять доступ к полю или свойству.", nameof(expression));
         }
+
+        private static string GetMemberPath(MemberExpression member) =>
+            member.Expression is MemberExpression parent ? GetMemberPath(parent) + "." + member.Member.Name : member.Member.Name;
     }
 }

@@ -3,7 +3,7 @@
  * wrappers, add and insert calls that return the list for chaining, key lookups with defaults,
  * query-string style conversions, in-place iteration, random ordering, paging and a forward
  * byte-pattern scan. Most mutators change the passed list and return that same instance.
- * InsertFirstToNewList and the sequence overload of AddToNewList copy first. Dictionary writes go
+ * InsertFirstToNewList and both AddToNewList overloads copy first. Dictionary writes go
  * through SetByKey, which AddRange relies on to overwrite keys that already exist. The sequence
  * Join overloads all end in string.Join on a string array.
  */
@@ -58,7 +58,7 @@ public static class SystemCollectionExtensionMethods {
     }
 
     /// <summary>
-    /// Adds to the given list and returns it, so the sequence overload of AddToNewList can return
+    /// Adds to the given list and returns it, so both AddToNewList overloads can return
     /// its fresh copy in one expression.
     /// </summary>
     public static IList<TItem> AddEx<TItem>(this IList<TItem> list, TItem item) {
@@ -69,7 +69,7 @@ public static class SystemCollectionExtensionMethods {
     public static IEnumerable<TItem> AddToNewList<TItem>(this IEnumerable<TItem> list, TItem item)
         => list.ToList().AddEx(item); // Not AsEnumerable(), because should return copy.
     public static IList<TItem> AddToNewList<TItem>(this IList<TItem> list, TItem item)
-        => list.AddEx(item);
+        => list.ToList().AddEx(item);
 
     /// <summary>
     /// Добавляет или изменяет значения в словаре.

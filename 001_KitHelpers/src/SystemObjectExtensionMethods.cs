@@ -84,9 +84,10 @@ public static class SystemObjectExtensionMethods {
         if (thisObject == null) return null;
 
         // A dotted path walks nested properties: "Address.City" reads Address, then City on that
-        // result.
+        // result; a null on the way gives null.
         string[] propertyNames = propertyPath.Split('.');
         foreach (string propertyName in propertyNames) {
+            if (thisObject == null) return null;
             PropertyInfo info = thisObject.GetType().GetProperty(propertyName);
             // An unknown segment throws ArgumentOutOfRangeException naming that property.
             if (info == null) throw new ArgumentOutOfRangeException("PropertyName", propertyName, "Property not found.");

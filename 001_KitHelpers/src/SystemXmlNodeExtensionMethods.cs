@@ -534,7 +534,7 @@ namespace Kit.Helpers
 
         public static Guid? GetValueAttributeGuid(this XmlNode input, string name, XmlNamespaceManager namespaces, Guid? empty)
         {
-            return input.GetValueAttribute(name, string.Empty).TryParseToGuidNulable(empty);
+            return input.GetValueAttribute(name, string.Empty, namespaces).TryParseToGuidNulable(empty);
         }
 
         public static int GetValueAttributeInt32(this XmlNode input, string name)
@@ -599,7 +599,7 @@ namespace Kit.Helpers
         {
             // Fixed pattern with no fractional seconds or offset, so the DateTimeKind is lost,
             // unlike the round-trip format SetElementValue uses for DateTime.
-            return dt.ToString("yyyy-MM-ddTHH:mm:ss");
+            return dt.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static string ToStringXMLShema(this DateTime? dt)
@@ -607,13 +607,13 @@ namespace Kit.Helpers
             if (!dt.HasValue)
                 return string.Empty;
 
-            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-ddTHH:mm:ss");
+            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static string ToStringSoutXML(this DateTime dt)
         {
             // Date only; the time of day is dropped.
-            return dt.ToString("yyyy-MM-dd");
+            return dt.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         public static string ToStringSoutXML(this DateTime? dt)
@@ -621,7 +621,7 @@ namespace Kit.Helpers
             if (!dt.HasValue)
                 return string.Empty;
 
-            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-dd");
+            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
         #endregion
 

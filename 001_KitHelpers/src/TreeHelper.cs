@@ -39,7 +39,7 @@ namespace Kit.Helpers
                 });
             // Only nodes whose ParentId equals parentIdEmpty are returned; a record whose parent
             // is not in the input and whose ParentId differs is reachable from no root.
-            return treeNodes.Where(x => x.ParentId.Equals(parentIdEmpty)).ToList();
+            return treeNodes.Where(x => Equals(x.ParentId, parentIdEmpty)).ToList();
         }
         
         /// <summary>

@@ -75,11 +75,13 @@ namespace Kit.Helpers
         /// parameter, and rebuilds the URL; the collection's ToString URL-encodes the rebuilt
         /// query. For example, "/w/list?x=1&amp;userToken=old" with userToken "t" and
         /// updateIfExists true gives "/w/list?x=1&amp;userToken=t". With false, it stays
-        /// "/w/list?x=1&amp;userToken=old".
+        /// "/w/list?x=1&amp;userToken=old". A fragment is set aside first and kept at the end.
         /// </summary>
         public static string SetQueryParam(this string url, string paramName, string paramValue, bool updateIfExists)
         {
-            string[] splittedUrl = url.Split('?');
+            int fragmentStart = url.IndexOf('#');
+            string fragment = fragmentStart < 0 ? "" : url.Substring(fragmentStart);
+            string[] splittedUrl = url.Substring(0, url.Length - fragment.Length).Split('?');
             string baseUrl = splittedUrl[0];
             // A URL without '?' yields an empty query, which parses to an empty collection.
             string query = splittedUrl.Length > 1 ? splittedUrl[1] : "";
@@ -94,7 +96,7 @@ namespace Kit.Helpers
 
             // часто в запрос добавляется нулевой параметр. чтобы не получался пустой знак вопроса - надо проверять
             string queryResult = queryParameters.ToString();
-            return baseUrl + (string.IsNullOrEmpty(queryResult) ? "" : ("?" + queryResult));
+            return baseUrl + (string.IsNullOrEmpty(queryResult) ? "" : ("?" + queryResult)) + fragment;
         }
 
         /// <summary>

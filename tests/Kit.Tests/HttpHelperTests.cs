@@ -19,6 +19,7 @@ public class FormModel
     public string Name { get; set; } = "";
     public int Age { get; set; }
     public string Note { get; set; } = "";
+    public FormModel? Inner { get; set; }
 }
 
 public class HelpersController : Controller
@@ -43,6 +44,8 @@ public class HelpersController : Controller
     [WebException]
     public ContentResult Broken() => throw new InvalidOperationException("broken action");
     public JsonResult JsonKind() => Json(HttpContext.NeedResponseJsonResult());
+    [HttpPost]
+    public JsonResult JsonKind(int id) => Json(id);
     public ContentResult TextKind() => Content(HttpContext.NeedResponseJsonResult().ToString());
     public JsonResult Success() => this.JsonSuccess(7);
     public JsonResult Failure() => this.JsonError("bad", "trace", "/login");
@@ -51,6 +54,7 @@ public class HelpersController : Controller
     public ViewResult Form()
     {
         ModelState.AddModelError(nameof(FormModel.Name), "required");
+        ModelState.AddModelError("Inner.Note", "required");
         ModelState.SetModelValue(nameof(FormModel.Age), "3", "3");
         ModelState.MarkFieldValid(nameof(FormModel.Age));
         return View(new FormModel());
@@ -129,7 +133,13 @@ public class HttpHelperTests : IDisposable
     public async Task CookiesAndSessionValues()
     {
         Assert.Equal("v1|", await Text("/cookie", r => r.Headers.Add("Cookie", "k=v1")));
-        var set = await Send("/set-cookie");
+        // A cookie without an expiry is also written on a server whose local time is behind UTC.
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "America/New_York");
+        TimeZoneInfo.ClearCachedData();
+        HttpResponseMessage set;
+        try { set = await Send("/set-cookie"); }
+        finally { Environment.SetEnvironmentVariable("TZ", zone); TimeZoneInfo.ClearCachedData(); }
         var cookies = set.Headers.GetValues("Set-Cookie").ToList();
         Assert.Contains(cookies, c => c.StartsWith("k=v;"));
         Assert.Contains(cookies, c => c.StartsWith("old=;") && c.Contains("expires=Thu, 01 Jan 1970"));
@@ -212,7 +222,7 @@ public class HttpHelperTests : IDisposable
     [Fact]
     public async Task ValidationClassForFollowsModelState()
     {
-        Assert.Equal("<input class=\"is-invalid\" /><input class=\"ok\" /><input class=\"\" />", (await Text("/form")).Trim());
+        Assert.Equal("<input class=\"is-invalid\" /><input class=\"ok\" /><input class=\"\" /><input class=\"is-invalid\" />", (await Text("/form")).Trim());
     }
 
     [Fact]
@@ -221,6 +231,7 @@ public class HttpHelperTests : IDisposable
         Assert.Equal("/w/list?x=1&userToken=t", "/w/list?x=1&userToken=old".SetQueryParam("userToken", "t", true));
         Assert.Equal("/w/list?x=1&userToken=old", "/w/list?x=1&userToken=old".SetQueryParam("userToken", "t", false));
         Assert.Equal("/w/list?a=b+c", "/w/list".SetQueryParam("a", "b c", false));
+        Assert.Equal("/w/list?x=1&userToken=t#part", "/w/list?x=1#part".SetQueryParam("userToken", "t", true));
         Assert.Null(((string)null!).TryAddExtraData());
 
         var items = new[] { (Id: 1, Name: "one"), (Id: 2, Name: "two") };

@@ -20,7 +20,7 @@ public class LoggingTests : IDisposable
     public void LoggerAppendsToTheDayFileAndMailsErrors()
     {
         using var smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
-        Logger.Configure(Config(("Log:PathFolder", _folder.Path), ("Log:IsSendMail", "true"), ("Log:Emails", "ops@example.test;dev@example.test"),
+        Logger.Configure(Config(("Log:PathFolder", _folder.Path), ("Log:IsSendMail", "true"), ("Log:Emails", "ops@example.test;dev@example.test;"),
             ("Log:SmtpHost", "127.0.0.1"), ("Log:SmtpPort", smtp.Configuration.Port.ToString())));
 
         Logger.Log(LogMessageType.Error, "disk {0} failed", "C");
@@ -38,6 +38,14 @@ public class LoggingTests : IDisposable
         Assert.Equal(2, smtp.ReceivedEmailCount);
         Assert.Equal(new[] { "dev@example.test", "ops@example.test" }, smtp.ReceivedEmail.Select(m => m.ToAddresses.Single().Address).Order());
         Assert.Contains("disk C failed", smtp.ReceivedEmail[0].MessageParts[0].BodyData);
+    }
+
+    [Fact]
+    public void LoggerTakesEntriesFromSeveralThreadsAtOnce()
+    {
+        Logger.Configure(Config(("Log:PathFolder", _folder.Path), ("Log:IsSendMail", "false"), ("Log:Emails", "ops@example.test")));
+        Parallel.For(0, 200, i => { if (i % 2 == 0) Logger.LogInfo("entry {0}", i); else Logger.LogError("entry", i.ToString()); });
+        Assert.Equal(200, File.ReadAllLines(Logger.GetCurrentFullFileName()).Count(l => l.Contains(") entry")));
     }
 
     [Fact]

@@ -113,8 +113,12 @@ insert into item (name, price) values ('first', 1.5), ('second', 2.5);
     {
         var postgres = new ConnectionString { Type = ConnectionStringType.Postgres, Value = _db.Value };
         postgres.CreateAndOpenConnection();
-        Assert.Equal(System.Data.ConnectionState.Open, ((NpgsqlConnection)postgres.DatabaseConnection!).State);
-        ((IDisposable)postgres.DatabaseConnection).Dispose();
+        var first = (NpgsqlConnection)postgres.DatabaseConnection!;
+        postgres.CreateAndOpenConnection();
+        var second = (NpgsqlConnection)postgres.DatabaseConnection!;
+        Assert.Equal((System.Data.ConnectionState.Closed, System.Data.ConnectionState.Open), (first.State, second.State));
+        postgres.Dispose();
+        Assert.Equal(System.Data.ConnectionState.Closed, second.State);
 
         using var folder = new TempFolder();
         var sqlite = new ConnectionString { Type = ConnectionStringType.SQLite, Value = folder.File("live.db") };

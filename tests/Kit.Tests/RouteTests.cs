@@ -166,5 +166,6 @@ public class RouteTests : IDisposable
         var api = methods.Last(m => m.RouteTemplate == "api/act");
         Assert.Equal(("PlainApi", "api-key", "last"), (api.Controller, api.RouteDataTokens["APP_SecurityKeyName"], api.RouteDataTokens["marker"]));
         Assert.False(methods.Last(m => m.RouteTemplate == "api/text").RouteDataTokens.ContainsKey("APP_SecurityKeyName"));
+        Assert.Empty(new ControllerMethod("none", null!, new RouteFluent()).RouteDataTokens);
     }
 }

@@ -53,6 +53,18 @@ public class SQLiteStoredRoutineTests : IDisposable
         Assert.Equal("it's|1.5|NULL", Row(3));
     }
 
+    [Fact]
+    public void RoutinesWithoutParametersOrWithUnspacedDefaultsRun()
+    {
+        AddRoutine("item_count", "", "select count(*) from item");
+        AddRoutine("item_add_tight", ":id integer=7, :name text='tight'", "insert into item (id, name) values (:id, :name)");
+
+        Assert.Equal(0L, _db.PrepareExecute("ItemCount").ExecuteScalar<long>());
+        _db.PrepareExecute("ItemAddTight").ExecuteNonQuery();
+        Assert.Equal("tight|NULL|NULL", _db.PrepareExecute("select name || '|' || coalesce(price, 'NULL') || '|' || coalesce(note, 'NULL') from item where id = 7")
+            .AsSqlText().WithStrictSyntax().ExecuteScalar<string>());
+    }
+
     [Theory]
     [InlineData("bad_undeclared", ":id integer", "select :id, :other", "parameter not declared: :other")]
     [InlineData("bad_type", ":id varchar", "select :id", "parameter ':id': invalid type (varchar)")]

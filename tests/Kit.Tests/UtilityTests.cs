@@ -45,6 +45,9 @@ public class UtilityTests
         Assert.Equal("1, 2, 3", new[] { 1, 2, 3 }.Join(", "));
         Assert.Equal(new[] { 3, 3, 3, 1 }, Enumerable.Range(0, 10).GetPages(3).Select(p => p.Count()));
         Assert.True(((List<int>?)null)!.IsNullOrEmpty());
+        var source = new List<int> { 1 };
+        Assert.Equal(new[] { 1, 2 }, source.AddToNewList(2));
+        Assert.Equal(new[] { 1 }, source);
         Assert.Equal(("март", "марта"), (3.ToMonthName(), 3.ToMonthNamea()));
         Assert.Throws<ArgumentOutOfRangeException>(() => 13.ToMonthName());
         Assert.True(5.InRange(5, 6));
@@ -116,6 +119,10 @@ public class UtilityTests
         var subtree = new List<Item>();
         items.SelectSubtreeById(subtree, 2, x => x.Id, x => x.ParentId);
         Assert.Equal(new[] { 2, 4 }, subtree.Select(x => x.Id));
+
+        var named = new[] { (Id: "root", ParentId: (string?)null), (Id: "leaf", ParentId: "root") }
+            .ConvertToTreeNodes(x => x.Id, x => x.ParentId, (a, b) => a == b, null);
+        Assert.Equal(("root", "leaf"), (named.Single().Id, named.Single().ChildNodes.Single().Id));
     }
 
     [Fact]

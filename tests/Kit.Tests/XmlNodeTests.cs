@@ -52,6 +52,11 @@ public class XmlNodeTests
         Assert.Equal(-1, root.GetValueInt32("Missing", -1));
         Assert.Null(root.GetValueDate("Missing"));
         Assert.Equal(Guid.Empty, root.GetValueAttributeGuid("missing"));
+        var prefixed = new XmlDocument();
+        prefixed.LoadXml($"<r xmlns:p=\"urn:p\" p:id=\"{id}\"/>");
+        var namespaces = new XmlNamespaceManager(prefixed.NameTable);
+        namespaces.AddNamespace("p", "urn:p");
+        Assert.Equal(id, prefixed.DocumentElement!.GetValueAttributeGuid("@p:id", namespaces, null));
         Assert.Throws<FormatException>(() => root.GetValueDateTime("Missing"));
     }
 

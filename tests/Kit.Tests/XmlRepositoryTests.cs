@@ -184,6 +184,11 @@ public class XmlRepositoryTests
         Assert.NotNull(db.SelectSingleNode("/Library/Book/Chapters/Volume/Chapter"));
         Assert.Equal("in volume", chapters.Get(db, chapter.Id).Title);
         Assert.Equal("in volume", chapters.Select(db, new BookFilter { RootKey = RootId }).Single().Title);
+
+        Assert.Empty(chapters.Select(db, new BookFilter { RootKey = Guid.NewGuid() }));
+        var empty = new XmlDocument();
+        empty.LoadXml("<Library/>");
+        Assert.Empty(books.Select(empty, new BookFilter()));
     }
 
     [Fact]

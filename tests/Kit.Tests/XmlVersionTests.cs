@@ -60,7 +60,7 @@ public class XmlVersionTests
         _service.SetFileType(document, "first", 3, rewriteIfExist: false);
         _service.SetFileType(document, "second", 5, rewriteIfExist: false);
         Assert.Equal(("first", 3L), (_service.GetFileType(document), StoredVersion(document)));
-        _service.SetFileType(document, "second", 5);
+        _service.SetFileType(document, "second", 5, rewriteIfExist: true);
         Assert.Equal(("second", 5L), (_service.GetFileType(document), StoredVersion(document)));
     }
 

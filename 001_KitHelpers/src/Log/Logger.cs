@@ -36,6 +36,11 @@ namespace Kit.Helpers.Log
 
         private static int _smtpPort;
 
+        /// <summary>
+        /// Taken around every write, so calls from several threads never open the file together.
+        /// </summary>
+        private static readonly object _fileLock = new object();
+
         #endregion
 
         #region Methods
@@ -93,6 +98,7 @@ namespace Kit.Helpers.Log
 
             // AppendText creates the file if it is missing, and every call opens and closes the
             // file.
+            lock (_fileLock)
             using (var w = File.AppendText(currentFullFileName))
             {
                 // The text already ends with a newline and WriteLine adds another, so entries are
@@ -117,6 +123,7 @@ namespace Kit.Helpers.Log
 
         public static void LogError(string header, string error)
         {
+            lock (_fileLock)
             using (var w = File.AppendText(GetCurrentFullFileName()))
             {
                 w.WriteLine($"{DateTime.UtcNow}:({GetNameMessageType(LogMessageType.Error)}) {header}");
@@ -144,8 +151,8 @@ namespace Kit.Helpers.Log
             var emailasList = new List<string>();
 
             // Commas and semicolons both act as separators, so "a@x;b@x,c@x" produces three
-            // recipients.
-            foreach (var name in _emailas.Replace(",", ";").Split(';'))
+            // recipients; empty entries, such as after a trailing separator, are skipped.
+            foreach (var name in _emailas.Replace(",", ";").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
                 emailasList.Add(name);
             }

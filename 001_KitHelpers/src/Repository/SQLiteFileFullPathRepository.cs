@@ -39,14 +39,19 @@ namespace Kit.Helpers.Repository
 
         /// <summary>
         /// An existing file is loaded, and written back if it was upgraded; a missing file is
-        /// created from the default document with the current schema.
+        /// created from the default document with the current schema. The temporary working copy
+        /// is deleted afterwards.
         /// </summary>
         public void Init(string fullPath)
         {
             if (File.Exists(fullPath))
-                GetContentData(fullPath);
+                File.Delete(((FileContentSqlite)GetContentData(fullPath)).ConnectionString.Value);
             else
-                CreateContentData(fullPath, GetContentDataDefault());
+            {
+                var content = (FileContentSqlite)GetContentDataDefault();
+                CreateContentData(fullPath, content);
+                File.Delete(content.ConnectionString.Value);
+            }
         }
     }
 

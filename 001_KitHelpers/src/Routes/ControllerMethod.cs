@@ -23,8 +23,8 @@ namespace Kit.Helpers.Routes
             {
                 RouteValueDictionary result = new RouteValueDictionary();
                 // Copies the tokens into a new dictionary, so changes made by a caller do not
-                // reach the route.
-                _route.Route.DataTokens?.ForEach(x => result.Add(x.Key, x.Value));
+                // reach the route. Without a route the dictionary stays empty.
+                _route.Route?.DataTokens?.ForEach(x => result.Add(x.Key, x.Value));
                 return result;
             }
         }

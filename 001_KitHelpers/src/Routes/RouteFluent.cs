@@ -1,9 +1,10 @@
 /*
  * Fluent wrapper around a Route. Each Need/With method writes a constraint, default or data token
  * into the wrapped Route and returns the same wrapper, so calls chain. The HTTP method is kept as
- * one constraint under the key "httpMethod", so the last NeedHttp* call replaces any earlier one,
- * and the IsMethod* checks and GetMethod read that same entry back. Route must be assigned before
- * any method is called, because every member dereferences it.
+ * one constraint under the key "httpMethod", so the last NeedHttp* call replaces any earlier one
+ * (one with required false sets nothing), and the IsMethod* checks and GetMethod read that same
+ * entry back. Route must be assigned before any method is called, because every member
+ * dereferences it.
  */
 using Microsoft.AspNetCore.Routing;
 using Microsoft.AspNetCore.Routing.Constraints;
@@ -19,7 +20,7 @@ namespace Kit.Helpers.Routes
 
         public RouteFluent NeedHttpGet(bool required = true)
         {
-            Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("GET"));
+            if (required) Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("GET"));
             return this;
         }
 
@@ -52,7 +53,7 @@ namespace Kit.Helpers.Routes
 
         public RouteFluent NeedHttpPost(bool required = true)
         {
-            Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("POST"));
+            if (required) Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("POST"));
             return this;
         }
 
@@ -66,7 +67,7 @@ namespace Kit.Helpers.Routes
 
         public RouteFluent NeedHttpPut(bool required = true)
         {
-            Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("PUT"));
+            if (required) Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("PUT"));
             return this;
         }
 
@@ -78,7 +79,7 @@ namespace Kit.Helpers.Routes
 
         public RouteFluent NeedHttpDelete(bool required = true)
         {
-            Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("DELETE"));
+            if (required) Route.Constraints.SetByKey("httpMethod", new HttpMethodRouteConstraint("DELETE"));
             return this;
         }
 

@@ -23,7 +23,7 @@ namespace Kit.Helpers.SQLite
             new ConverterItem(typeof(bool), typeof(long), (value) => System.Convert.ToBoolean(value)),
             new ConverterItem(typeof(byte), typeof(long), (value) => System.Convert.ToByte(value)),
             new ConverterItem(typeof(char), typeof(string), (value) => System.Convert.ToChar(value.ToString())),
-            new ConverterItem(typeof(DateOnly), typeof(string), (value) => DateOnly.ParseExact(value.ToString(),"yyyy-MM-dd")),
+            new ConverterItem(typeof(DateOnly), typeof(string), (value) => DateOnly.ParseExact(value.ToString(),"yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)),
             new ConverterItem(typeof(DateTime), typeof(string), (value) => DateTime.ParseExact(value.ToString(),"yyyy-MM-dd HH:mm:ss.FFFFFFF", System.Globalization.CultureInfo.InvariantCulture)),
             new ConverterItem(typeof(DateTimeOffset), typeof(string), (value) => DateTimeOffset.ParseExact(value.ToString(),"yyyy-MM-dd HH:mm:ss.FFFFFFFzzz", System.Globalization.CultureInfo.InvariantCulture)),
             new ConverterItem(typeof(decimal), typeof(string), (value) => System.Convert.ToDecimal(value.ToString(), System.Globalization.CultureInfo.InvariantCulture)),

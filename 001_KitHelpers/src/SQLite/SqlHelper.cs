@@ -111,10 +111,11 @@ namespace Kit.Helpers.SQLite {
             // Each comma-separated declaration is tried against three patterns in order. The "=
             // null" or "default null" pattern comes before the general default pattern, so a null
             // default marks the parameter optional with no default instead of capturing the text
-            // "null" as its value.
-            procedureParams.Split(",", StringSplitOptions.TrimEntries).ForEach(x =>
+            // "null" as its value. An empty declaration list gives no entries, and the first
+            // pattern's type stops at "=", so ":a integer=5" is left to the default pattern.
+            procedureParams.Split(",", StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries).ForEach(x =>
             {
-                var rex1 = new Regex(@"^(:\w+)\s+(\S+)$");
+                var rex1 = new Regex(@"^(:\w+)\s+([^\s=]+)$");
                 var rex2 = new Regex(@"^(:\w+)\s+(\S+)(?i:\s*=\s*|\s+default\s+)(?i:null)$");
                 var rex3 = new Regex(@"^(:\w+)\s+(\S+)(?i:\s*=\s*|\s+default\s+)(.*)");
                 Match match = null;

@@ -47,11 +47,11 @@ namespace Kit.Helpers.Service
         /// <param name="fileTypeKey">Тип файла</param>
         /// <param name="version">Версия</param>
         /// <param name="rewriteIfExist">Перезаписывать тип файла, если он уже существует в файле</param>
-        public void SetFileType(XmlDocument document, string fileTypeKey, int version = 0, bool rewriteIfExist = true)
+        public void SetFileType(XmlDocument document, string fileTypeKey, int version = 0, bool rewriteIfExist = false)
         {
             var info = _fileVersionRepository.Get(document);
-            // Example: SetFileType(doc, "a", 3, false) on a document already typed "b" keeps "b"
-            // and its version; with the default true it writes "a" at version 3.
+            // Example: SetFileType(doc, "a", 3) on a document already typed "b" keeps "b" and its
+            // version, as the interface's default false does; with true it writes "a" at version 3.
             if (rewriteIfExist || info == null)
             {
                 _fileVersionRepository.Set(document, new XmlFileVersionInfo { Type = fileTypeKey, Version = version });
@@ -65,9 +65,9 @@ namespace Kit.Helpers.Service
         /// <param name="document"></param>
         private bool ModifyFile(XmlDocument document, XmlFileVersionInfo fileVersionInfo)
         {
-            // A type with no registered steps makes this dictionary lookup throw; Update rules
-            // that case out beforehand.
-            var items = (_updateItems[fileVersionInfo.Type]);
+            // A type with no registered steps finds no list, and nothing is done; Update rules
+            // that case out beforehand with an exception, Init does not.
+            var items = _updateItems.GetByKey(fileVersionInfo.Type);
             if(items.IsNullOrEmpty()) return false;
 
             var fileVersionInfoIter = fileVersionInfo;

@@ -100,6 +100,8 @@ namespace Kit.Helpers.Mvc.TagHelpers
             c.Clear();
             output.TagName = null;
             output.Content.SetContent(string.Empty);
+            // Without a context there is nowhere to record the files, so nothing more is done.
+            if (Context == null) return;
             var urls = SelectUrls();
             // Blank entries are dropped. A URL is kept only when its GetMimeType result equals
             // that of ".css" (for Stylesheet) or ".js" (for Script), and any other Type drops
@@ -189,7 +191,8 @@ namespace Kit.Helpers.Mvc.TagHelpers
             }
             // Prefixing needs both the flag and a non-null HttpContext. For example, "~/js/a.js"
             // becomes the GetRootUrl result followed by "/js/a.js", because only "~" is cut off,
-            // and "/css/s.css" simply gets the root in front. Any other URL is left unchanged.
+            // and "/css/s.css" simply gets the root in front. Any other URL, such as a
+            // protocol-relative "//host/a.js", is left unchanged.
             if (Context.NeedPrependDomain && (Context.HttpContext != null))
             {
                 var rootUrl = Context.HttpContext.GetRootUrl();
@@ -197,7 +200,7 @@ namespace Kit.Helpers.Mvc.TagHelpers
                 {
                     url = rootUrl + url.Substring(1);
                 }
-                else if (url.StartsWith("/"))
+                else if (url.StartsWith("/") && !url.StartsWith("//"))
                 {
                     url = rootUrl + url;
                 }

@@ -46,8 +46,9 @@ namespace Kit.Helpers.Mvc.TagHelpers
             {
                 var rootUrl = HttpContext.GetRootUrl();
                 // If src is present, a value starting with "~" loses that character and gets the
-                // root prepended, while a value starting with "/" simply gets the root prepended.
-                // Other values are written back unchanged.
+                // root prepended, while a value starting with a single "/" simply gets the root
+                // prepended. Other values, such as protocol-relative "//host/...", are written back
+                // unchanged.
                 var urlAttr = output.Attributes["src"];
                 if (urlAttr != null)
                 {
@@ -56,7 +57,7 @@ namespace Kit.Helpers.Mvc.TagHelpers
                     {
                         url = rootUrl + url.Substring(1);
                     }
-                    else if (url.StartsWith("/"))
+                    else if (url.StartsWith("/") && !url.StartsWith("//"))
                     {
                         url = rootUrl + url;
                     }

@@ -134,7 +134,8 @@ public abstract class EntityXmlSelectSimpleRepository<TEntity, TFilter, TKey, TC
 
         // With an intermediate element name configured, the parent becomes its child of that name,
         // created and appended when missing, so even a read can add an element to the document.
-        if (!string.IsNullOrEmpty(_rootElementName))
+        // Without the path there is no parent, and null is returned.
+        if (parent != null && !string.IsNullOrEmpty(_rootElementName))
         {
             XmlNode? subParent = parent.SelectSingleNode(_rootElementName!);
             if (subParent == null)
@@ -234,7 +235,6 @@ public abstract class EntityXmlSelectSimpleRepository<TEntity, TFilter, TKey, TC
     public virtual IEnumerable<TEntity> Select(XmlDocument db, TFilter filter)
     {
         IQueryable<XmlNode> query = SelectNodesByFilter(db, filter);
-        query = ApplyFilter(query, filter);
         #region "+ Select"
 
         // ToList materializes the nodes first, so conversion and FillXmlClass run as ordinary
