@@ -38,28 +38,25 @@ namespace Kit.Sign
             // KEY-----\n<body>\n-----END PRIVATE KEY-----" the pieces are the BEGIN label, the
             // body and the END label, so index 1 is the Base64 body. The decoder skips its line
             // breaks.
-            ReadOnlySpan<byte> str = Convert.FromBase64String(_privateKeyString.Split("-", StringSplitOptions.RemoveEmptyEntries)[1]);
-            return str;
+            return Convert.FromBase64String(_privateKeyString.Split("-", StringSplitOptions.RemoveEmptyEntries)[1]);
         }
 
         private ReadOnlySpan<byte> GetPublicKey()
         {
             // The whole certificate string is passed as raw UTF-8 bytes, and X509Certificate2
             // parses them.
-            ReadOnlySpan<byte> str = Encoding.UTF8.GetBytes(_publicKeyString);
-            return str;
+            return Encoding.UTF8.GetBytes(_publicKeyString);
         }
 
         private RSA ImportPrivate(RSA rsa)
         {
             if (_privateKeyString == null || _privateKeyString.Length == 0) throw new InvalidOperationException("ImportPrivate is unavailable");
-            int unused;
             // A password that is null, empty or only whitespace counts as none, so the key is then
             // read as unencrypted PKCS#8.
             if (!string.IsNullOrWhiteSpace(_password))
-                rsa.ImportEncryptedPkcs8PrivateKey(_password, GetPrivateKey(), out unused);
+                rsa.ImportEncryptedPkcs8PrivateKey(_password, GetPrivateKey(), out _);
             else
-                rsa.ImportPkcs8PrivateKey(GetPrivateKey(), out unused);
+                rsa.ImportPkcs8PrivateKey(GetPrivateKey(), out _);
             return rsa;
         }
 
@@ -84,17 +81,15 @@ namespace Kit.Sign
 
         private void WriteSignatureBytes(Stream signatureStream, byte[] signatureBytes)
         {
-            var txt = Convert.ToBase64String(signatureBytes);
-            var data = Encoding.UTF8.GetBytes(txt);
-            signatureStream.Write(data);
+            signatureStream.Write(Encoding.UTF8.GetBytes(Convert.ToBase64String(signatureBytes)));
         }
 
         private byte[] ReadSignatureBytes(Stream signatureStream)
         {
-            var orignalPosition = 0L;
+            var originalPosition = 0L;
             if (signatureStream.CanSeek)
             {
-                orignalPosition = signatureStream.Position;
+                originalPosition = signatureStream.Position;
             }
             var signatureString = string.Empty;
             // leaveOpen keeps the caller's stream usable after the reader is disposed. Afterwards
@@ -105,7 +100,7 @@ namespace Kit.Sign
             }
             if (signatureStream.CanSeek)
             {
-                signatureStream.Position = orignalPosition;
+                signatureStream.Position = originalPosition;
             }
             return Convert.FromBase64String(signatureString);
         }
@@ -114,7 +109,7 @@ namespace Kit.Sign
         {
             // MemoryStream.ToArray copies the whole buffer whatever its Position is. Other streams
             // are copied from their current position to the end.
-            if (instream is MemoryStream) return ((MemoryStream)instream).ToArray();
+            if (instream is MemoryStream memoryInput) return memoryInput.ToArray();
             using (var memoryStream = new MemoryStream())
             {
                 instream.CopyTo(memoryStream);
