@@ -19,8 +19,6 @@ namespace Kit.Helpers
 
         public static string GetValue(HttpContext? context, string key)
         {
-            var result = string.Empty;
-
             // Checks ContainsKey first, so a missing cookie gives the empty string instead of
             // null.
             if (context is not null && context.Request is not null
@@ -28,7 +26,7 @@ namespace Kit.Helpers
             {
                 return context.Request.Cookies[key];
             }
-            return result;
+            return string.Empty;
         }
 
         public static void SetValue(string key, string value, DateTime expires)

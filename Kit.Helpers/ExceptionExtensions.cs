@@ -13,7 +13,6 @@ namespace Kit.Helpers
     {
         public static string ToString(this Exception exception, ExceptionToStringSettings settings)
         {
-            var ex = exception;
             StringBuilder result = new StringBuilder();
             // A section is included only when every bit of its flag is present in settings. With
             // neither section flag the result is an empty string, and ShowSeparators alone adds
@@ -27,7 +26,7 @@ namespace Kit.Helpers
                 }
                 // Append(object) writes the exception's ToString output, which already includes
                 // its type, message, inner exceptions and stack trace.
-                result.Append(ex);
+                result.Append(exception);
             }
 
             if (ExceptionToStringSettings.ShowAssemblyInformation == (ExceptionToStringSettings.ShowAssemblyInformation & settings))
@@ -48,46 +47,40 @@ namespace Kit.Helpers
 
         private static string GetLoadedAssemblyInfo()
         {
-            try
+            var sb = new System.Text.StringBuilder();
+
+            System.Reflection.Assembly[] loadedAssemblies = System.AppDomain.CurrentDomain.GetAssemblies();
+
+            foreach (System.Reflection.Assembly assembly in loadedAssemblies)
             {
-                var sb = new System.Text.StringBuilder();
-
-                System.Reflection.Assembly[] loadedAssemblies = System.AppDomain.CurrentDomain.GetAssemblies();
-
-                foreach (System.Reflection.Assembly assembly in loadedAssemblies)
+                System.Reflection.AssemblyName assemblyName = assembly.GetName();
+                // The file version stays empty when there is no code base, when the code base
+                // is not a file URI, or when the file is not found, because that exception is
+                // caught and ignored.
+                string fileVersion = string.Empty;
+                try
                 {
-                    System.Reflection.AssemblyName assemblyName = assembly.GetName();
-                    // The file version stays empty when there is no code base, when the code base
-                    // is not a file URI, or when the file is not found, because that exception is
-                    // caught and ignored.
-                    string fileVersion = string.Empty;
-                    try
+                    if (!string.IsNullOrEmpty(assemblyName.EscapedCodeBase))
                     {
-                        if (!string.IsNullOrEmpty(assemblyName.EscapedCodeBase))
+                        Uri fileLocation = new Uri(assemblyName.EscapedCodeBase);
+                        if (fileLocation.Scheme == "file")
                         {
-                            Uri fileLocation = new Uri(assemblyName.EscapedCodeBase);
-                            if (fileLocation.Scheme == "file")
-                            {
-                                fileVersion = FileVersionInfo.GetVersionInfo(GetLocalPath(assemblyName.EscapedCodeBase)).FileVersion;
-                            }
+                            fileVersion = FileVersionInfo.GetVersionInfo(GetLocalPath(assemblyName.EscapedCodeBase)).FileVersion;
                         }
                     }
-                    catch (System.IO.FileNotFoundException) { }
-
-                    // Each assembly yields four lines (name, assembly version, file version, code
-                    // base) followed by a dashed separator line.
-                    sb.AppendLine(assemblyName.Name);
-                    sb.AppendLine(assemblyName.Version.ToString());
-                    sb.AppendLine(fileVersion);
-                    sb.AppendLine(assemblyName.EscapedCodeBase);
-                    sb.Append("--------------------------------------------------------------");
-                    sb.AppendLine();
                 }
-                return sb.ToString();
+                catch (System.IO.FileNotFoundException) { }
+
+                // Each assembly yields four lines (name, assembly version, file version, code
+                // base) followed by a dashed separator line.
+                sb.AppendLine(assemblyName.Name);
+                sb.AppendLine(assemblyName.Version.ToString());
+                sb.AppendLine(fileVersion);
+                sb.AppendLine(assemblyName.EscapedCodeBase);
+                sb.Append("--------------------------------------------------------------");
+                sb.AppendLine();
             }
-            finally
-            {
-            }
+            return sb.ToString();
         }
 
         /// <summary>

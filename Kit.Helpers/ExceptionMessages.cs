@@ -60,14 +60,14 @@ namespace Kit.Helpers
         /// </summary>
         public static string Element404(string elementName, WordGender wordGender)
         {
-            string s = string.Empty;
+            string participle = string.Empty;
             switch (wordGender)
             {
-                case WordGender.Masculine: s = "найден"; break;
-                case WordGender.Feminine: s = "найдена"; break;
-                case WordGender.Neuter: s = "найдено"; break;
+                case WordGender.Masculine: participle = "найден"; break;
+                case WordGender.Feminine: participle = "найдена"; break;
+                case WordGender.Neuter: participle = "найдено"; break;
             }
-            return elementName + " не " + s;
+            return elementName + " не " + participle;
         }
 
         public const string XmlDoc404Workers = "Документ со списком работников не найден";

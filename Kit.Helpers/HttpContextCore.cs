@@ -46,8 +46,7 @@ namespace Kit.Helpers
                 if (_notWebApp)
                     return null;
                 var accessor = _serviceProvider.GetService(typeof(IHttpContextAccessor));
-                var context = ((HttpContextAccessor)accessor).HttpContext;
-                return context;
+                return ((HttpContextAccessor)accessor).HttpContext;
             }
         }
 

@@ -120,19 +120,19 @@ namespace Kit.Helpers
 
             // Same order as GetUserToken with the cabinetId keys; the first non-blank text ends
             // the lookup, and the result is whatever TryParseToInt32 yields for that text.
-            var infoAdvUserCabinetId = (string)request.Query[tokenKey];
-            if (string.IsNullOrWhiteSpace(infoAdvUserCabinetId))
+            var cabinetId = (string)request.Query[tokenKey];
+            if (string.IsNullOrWhiteSpace(cabinetId))
             {
-                infoAdvUserCabinetId = (string)request.Headers[cookieTokenKey];
+                cabinetId = (string)request.Headers[cookieTokenKey];
             }
-            if (string.IsNullOrWhiteSpace(infoAdvUserCabinetId) && request.HasFormContentType)
+            if (string.IsNullOrWhiteSpace(cabinetId) && request.HasFormContentType)
             {
-                infoAdvUserCabinetId = (string)request.Form[tokenKey];
+                cabinetId = (string)request.Form[tokenKey];
             }
 
-            if (!string.IsNullOrWhiteSpace(infoAdvUserCabinetId))
+            if (!string.IsNullOrWhiteSpace(cabinetId))
             {
-                return infoAdvUserCabinetId.TryParseToInt32();
+                return cabinetId.TryParseToInt32();
             }
 
             return cookie.TryParseToInt32();

@@ -35,20 +35,17 @@ namespace Kit.Helpers
         {
             var json = session.GetString(key);
 
-            T result;
             try
             {
                 // Any exception during deserialization, such as stored JSON that no longer fits T,
                 // is swallowed and becomes default(T). For example, that is null for classes and 0
                 // for int.
-                result = JsonHelper.JsonDeserialize<T>(json);
+                return JsonHelper.JsonDeserialize<T>(json);
             }
             catch
             {
                 return default(T);
             }
-
-            return result;
         }
 
         /// <summary>

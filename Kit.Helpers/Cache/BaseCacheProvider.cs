@@ -31,10 +31,10 @@ public abstract class BaseCacheProvider : ICacheProvider
     /// Lowercasing makes names case-insensitive, e.g. "Users_1" and "users_1" share one entry. Null
     /// becomes an empty name, which the loader methods treat as no caching.
     /// </summary>
-    protected string CacheNameNormalize(string casheName)
+    protected string CacheNameNormalize(string cacheName)
     {
-        if (casheName == null) return string.Empty;
-        return casheName.ToLower();
+        if (cacheName == null) return string.Empty;
+        return cacheName.ToLower();
     }
 
     protected object GetLockObject(string cacheName)

@@ -19,8 +19,7 @@ public class MemoryCacheProvider : BaseCacheProvider, IHttpCacheProvider
     {
         cacheName = CacheNameNormalize(cacheName);
 
-        object data = null;
-        return _memoryCache.TryGetValue(cacheName, out data);
+        return _memoryCache.TryGetValue(cacheName, out _);
     }
 
     public override TResult ?GetCacheData<TResult>(string cacheName) where TResult : default

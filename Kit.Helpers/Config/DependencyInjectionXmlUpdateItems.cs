@@ -43,8 +43,6 @@ public static class DependencyInjectionXmlUpdateItems
             .Where(t => interfaceType.IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
         log.EndCall();
 
-        var logMessage = log.LogMessage;
-
         implementations.ForEach(implementationType =>
         {
             // Every item is registered under the same interface, so they coexist and resolve

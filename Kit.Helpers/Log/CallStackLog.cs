@@ -87,8 +87,7 @@ namespace Kit.Helpers.Log
                     ms = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.000}", log.Value / 1000f);
                     sb.AppendLine($"{log.Key}. Time - {ms} ms");
                 }
-                var result = sb.ToString();
-                return result;
+                return sb.ToString();
             }
         }
         public ConcurrentDictionary<string, long> GetLogs => Logs;

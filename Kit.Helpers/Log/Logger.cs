@@ -28,7 +28,7 @@ namespace Kit.Helpers.Log
         /// <summary>
         /// Присоединяемые адреса.
         /// </summary>
-        private static string _emailas;
+        private static string _emails;
 
         private static bool _isSendEmail;
 
@@ -60,7 +60,7 @@ namespace Kit.Helpers.Log
                 _pathLogFolder = Path.GetTempPath();
 
             _isSendEmail = configurationHelper.GetAppSettingValue("IsSendMail").TryParseToBool();
-            _emailas = configurationHelper.GetAppSettingValue("Emails");
+            _emails = configurationHelper.GetAppSettingValue("Emails");
             _smtpHost = configurationHelper.GetAppSettingValue("SmtpHost", false);
             _smtpPort = configurationHelper.GetAppSettingValue("SmtpPort", false).TryParseToInt32(25);
         }
@@ -147,21 +147,21 @@ namespace Kit.Helpers.Log
         /// <param name="errorText"></param>
         public static void SendMail(StringBuilder errorText)
         {
-            var emailasListMail = new List<MailMessage>();
-            var emailasList = new List<string>();
+            var mailMessages = new List<MailMessage>();
+            var emailList = new List<string>();
 
             // Commas and semicolons both act as separators, so "a@x;b@x,c@x" produces three
             // recipients; empty entries, such as after a trailing separator, are skipped.
-            foreach (var name in _emailas.Replace(",", ";").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            foreach (var name in _emails.Replace(",", ";").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
-                emailasList.Add(name);
+                emailList.Add(name);
             }
 
             // Messages are built only when there is error text; otherwise the SMTP client is
             // created but sends nothing.
             if (!String.IsNullOrEmpty(errorText.ToString()))
             {
-                foreach (var email in emailasList)
+                foreach (var email in emailList)
                 {
                     var message = new MailMessage
                     {
@@ -176,13 +176,13 @@ namespace Kit.Helpers.Log
                     message.Body = message.Body.Replace("_EMAIL_RECEIVER_", Base64Encode(errorText.ToString()));
 
                     message.To.Add(email);
-                    emailasListMail.Add(message);
+                    mailMessages.Add(message);
                 }
             }
 
             using (var client = new SmtpClient(_smtpHost, _smtpPort))
             {
-                foreach (var message in emailasListMail)
+                foreach (var message in mailMessages)
                 {
                     // Each send failure is swallowed, so one failing recipient does not stop
                     // delivery to the others.

@@ -20,8 +20,8 @@ namespace Kit.Helpers.Extension.Entities
         {
             if (item != null)
             {
-                var pp = item.Parent.BuildPath().AddSufixIsNotEmpty(".");
-                return pp + item.Id.ToString("x9");
+                var parentPath = item.Parent.BuildPath().AddSufixIsNotEmpty(".");
+                return parentPath + item.Id.ToString("x9");
             }
             else return string.Empty;
         }
@@ -69,7 +69,7 @@ namespace Kit.Helpers.Extension.Entities
             }
         }
 
-        private int _lvl;
+        private int _level;
 
         /// <summary>
         /// Уровень. 
@@ -80,11 +80,11 @@ namespace Kit.Helpers.Extension.Entities
             {
                 // Zero means "not computed yet", which works because a non-null item always has a
                 // level of at least 1.
-                if (_lvl == 0)
+                if (_level == 0)
                 {
-                    _lvl = IdParentExtension.BuildLevel(this);
+                    _level = IdParentExtension.BuildLevel(this);
                 }
-                return _lvl;
+                return _level;
             }
         }
 

@@ -35,13 +35,11 @@ namespace Kit.Helpers.Extension.Entities
         /// </summary>
         public static TEntity GetEmpty<TEntity>() where TEntity : IdTitle, new()
         {
-            var result = new TEntity
+            return new TEntity
             {
                 Id = EmptyId,
                 Title = EmptyTitle
             };
-
-            return result;
         }
 
         public static IdTitle GetEmpty() => GetEmpty<IdTitle>();

@@ -96,8 +96,7 @@ namespace Kit.Helpers.Mvc.TagHelpers
 
             // Clearing the post-element, nulling TagName and emptying the content together make
             // the `file` tag emit no markup at all.
-            var c = output.PostElement;
-            c.Clear();
+            output.PostElement.Clear();
             output.TagName = null;
             output.Content.SetContent(string.Empty);
             // Without a context there is nowhere to record the files, so nothing more is done.
@@ -114,9 +113,9 @@ namespace Kit.Helpers.Mvc.TagHelpers
                 switch (Type)
                 {
                     case FileTagHelperContext.LoadEntityType.Stylesheet:
-                        return url.GetMimeType() == ".css".GetMimeType();
+                        return mimeType == ".css".GetMimeType();
                     case FileTagHelperContext.LoadEntityType.Script:
-                        return url.GetMimeType() == ".js".GetMimeType();
+                        return mimeType == ".js".GetMimeType();
                     default:
                         return false;
                 }
@@ -125,10 +124,10 @@ namespace Kit.Helpers.Mvc.TagHelpers
             // Where is lazy, so filtering actually runs during this enumeration, and the index
             // counts only URLs that passed the filter.
             urls.ForEach((url, index) => {
-                var v = GetVersionedUrl(url);
+                var versionedUrl = GetVersionedUrl(url);
                 var priorityChangeMode = FileTagHelperContext.PriorityChangeMode.Same;
                 if (index == 0) { priorityChangeMode = this.PriorityChangeMode; }
-                Context.AddFile(v, Type, priorityChangeMode);
+                Context.AddFile(versionedUrl, Type, priorityChangeMode);
             });
         }
         private GlobbingUrlBuilder EnsureGlobbingUrlBuilder()

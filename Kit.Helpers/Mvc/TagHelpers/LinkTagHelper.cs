@@ -50,7 +50,7 @@ namespace Kit.Helpers.Mvc.TagHelpers
                 var urlAttr = output.Attributes["href"];
                 if (urlAttr != null)
                 {
-                    var url = output.Attributes["href"].Value.ToString();
+                    var url = urlAttr.Value.ToString();
                     if (url.StartsWith("~"))
                     {
                         url = rootUrl + url.Substring(1);

@@ -52,7 +52,7 @@ namespace Kit.Helpers.Mvc.TagHelpers
                 var urlAttr = output.Attributes["src"];
                 if (urlAttr != null)
                 {
-                    var url = output.Attributes["src"].Value.ToString();
+                    var url = urlAttr.Value.ToString();
                     if (url.StartsWith("~"))
                     {
                         url = rootUrl + url.Substring(1);

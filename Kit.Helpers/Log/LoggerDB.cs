@@ -77,7 +77,7 @@ namespace Kit.Helpers.Log
 
     public static class LoggerDB
     {
-        #region Fileds        
+        #region Fields        
 
         /// <summary>
         /// Shared by the whole process, so entries from every thread and request end up in this one
@@ -150,9 +150,9 @@ namespace Kit.Helpers.Log
                 var item = _items.GetByKey(key.Key);
                 // The duration in milliseconds is measured from DateCreated to finishDate, or to
                 // the current UTC time when finishDate is null.
-                double dur = ((finishDate ?? DateTime.UtcNow) - item.DateCreated).TotalMilliseconds;
+                double duration = ((finishDate ?? DateTime.UtcNow) - item.DateCreated).TotalMilliseconds;
                 _items.TryRemove(key.Key, out item);
-                item.Duration = dur;
+                item.Duration = duration;
                 Save(item);
             }
         }
