@@ -512,9 +512,9 @@ public static class SystemCollectionExtensionMethods {
 
         // Hash sets ignore order and repeats, so {1, 1, 2} and {2, 1} are equal. Elements are
         // matched with the default equality comparer.
-        var hh1 = new HashSet<TItem>(firstCollection);
-        var hh2 = new HashSet<TItem>(secondCollection);
-        return hh1.SetEquals(hh2);
+        var firstSet = new HashSet<TItem>(firstCollection);
+        var secondSet = new HashSet<TItem>(secondCollection);
+        return firstSet.SetEquals(secondSet);
     }
 
 

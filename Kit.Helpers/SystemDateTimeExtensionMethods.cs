@@ -91,13 +91,13 @@ public static class SystemDateTimeExtensionMethods {
     /// <summary>
     /// Ticks of the Unix epoch in UTC, the base for JavaScript millisecond timestamps.
     /// </summary>
-    private static readonly long DatetimeMinTimeTicks =
-        new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks;
+    private static readonly long UnixEpochTicks =
+        DateTime.UnixEpoch.Ticks;
     public static long ToJavaScriptMilliseconds(this DateTime dt) {
         // Converts to UTC first, then divides the 100-nanosecond tick difference by 10000 to get
         // milliseconds: one second after the epoch is 10,000,000 ticks and returns 1000. A value
         // of Kind Unspecified is treated as local by ToUniversalTime.
-        return (dt.ToUniversalTime().Ticks - DatetimeMinTimeTicks) / 10000;
+        return (dt.ToUniversalTime().Ticks - UnixEpochTicks) / TimeSpan.TicksPerMillisecond;
     }
 
     #endregion Для работы в JavaScript

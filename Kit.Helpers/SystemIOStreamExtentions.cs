@@ -40,14 +40,14 @@ public static class SystemIOStreamExtentions {
     public static string ComputeHash<THashAlgorithm>(this Stream stream)
         where THashAlgorithm : HashAlgorithm {
 
-        Type t = typeof(THashAlgorithm);
-        MethodInfo mi = t.GetMethods(BindingFlags.Public | BindingFlags.Static).SingleOrDefault(
+        Type type = typeof(THashAlgorithm);
+        MethodInfo createMethod = type.GetMethods(BindingFlags.Public | BindingFlags.Static).SingleOrDefault(
             x => x.Name == "Create" && x.GetParameters().Length == 0);
-        if (mi == null) {
-            throw new InvalidOperationException("Тип " + t.FullName + " не имеет статического метода Create().");
+        if (createMethod == null) {
+            throw new InvalidOperationException("Тип " + type.FullName + " не имеет статического метода Create().");
         }
 
-        using (THashAlgorithm algorithm = (THashAlgorithm)mi.Invoke(null, null)) {
+        using (THashAlgorithm algorithm = (THashAlgorithm)createMethod.Invoke(null, null)) {
             // Gives hex without dashes, lowercased: hash bytes AB 01 become "AB-01" and then
             // "ab01".
             string hash = BitConverter.ToString(algorithm.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();

@@ -191,11 +191,11 @@ public static class SystemObjectExtensionMethods {
         // The last 16 bytes are taken as the IV and everything before them as ciphertext, matching
         // the layout ToAes256 produces.
         byte[] iv = new byte[16];
-        byte[] eData = new byte[shifr.Length - 16];
+        byte[] encryptedData = new byte[shifr.Length - 16];
 
         // Разделяем массив на зашифрованные данные и вектор инициализации
         for (int i = shifr.Length - 16, j = 0; i < shifr.Length; i++, j++) iv[j] = shifr[i];
-        for (int i = 0; i < shifr.Length - 16; i++) eData[i] = shifr[i];
+        for (int i = 0; i < shifr.Length - 16; i++) encryptedData[i] = shifr[i];
 
 
         Aes aes = Aes.Create();
@@ -203,9 +203,8 @@ public static class SystemObjectExtensionMethods {
         aes.IV = iv;
 
         string result = "";
-        byte[] encrypted = eData;
 
-        using (MemoryStream memoryStream = new MemoryStream(encrypted)) {
+        using (MemoryStream memoryStream = new MemoryStream(encryptedData)) {
             using (CryptoStream cryptoStream = new CryptoStream(memoryStream, aes.CreateDecryptor(aes.Key, aes.IV), CryptoStreamMode.Read)) {
                 // StreamReader decodes the plaintext as UTF-8 by default, matching the writer in
                 // ToAes256.
@@ -221,7 +220,7 @@ public static class SystemObjectExtensionMethods {
     public static byte[] ReadAllBytes(this Stream instream) {
         // A MemoryStream returns its whole contents whatever its position. Any other stream is
         // copied from its current position to the end.
-        if (instream is MemoryStream) return ((MemoryStream)instream).ToArray();
+        if (instream is MemoryStream memoryInput) return memoryInput.ToArray();
 
         using (MemoryStream memoryStream = new MemoryStream()) {
             instream.CopyTo(memoryStream);

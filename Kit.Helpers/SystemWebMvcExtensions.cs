@@ -108,9 +108,7 @@ namespace Kit.Helpers
 
             var method = (MethodInfo)constant.Value;
 
-            string actionName = method.Name;
-
-            return actionName;
+            return method.Name;
         }
 
         public static string Action<TController>(this IUrlHelper urlHelper, Expression<Func<TController, Delegate>> actionSelector, object values = null, string protocol = null)

@@ -32,7 +32,7 @@ namespace Kit.Helpers
         /// Used only by the GetValueDouble_ readers, so their parsing does not follow the server
         /// culture: with NumberStyles.Any, "1,234.5" reads as 1234.5.
         /// </summary>
-        private static readonly CultureInfo ci = new CultureInfo("en-US");
+        private static readonly CultureInfo _englishCulture = new CultureInfo("en-US");
 
         #region MethodsSet
 
@@ -243,9 +243,7 @@ namespace Kit.Helpers
         {
             // Overwrites an existing attribute of that name rather than adding a second one. input
             // must be an element, since Attributes is null on other node types.
-            XmlAttribute attribute = null;
-
-            attribute = input.Attributes[name];
+            XmlAttribute attribute = input.Attributes[name];
 
             if (attribute == null)
             {
@@ -271,9 +269,7 @@ namespace Kit.Helpers
             // Through an XmlNode this extension is used. On a variable typed XmlElement with a
             // string value, the compiler picks XmlElement.SetAttribute instead. value must not be
             // null.
-            XmlAttribute attribute = null;
-
-            attribute = input.Attributes[name];
+            XmlAttribute attribute = input.Attributes[name];
 
             if (attribute == null)
             {
@@ -316,9 +312,7 @@ namespace Kit.Helpers
 
         public static void SetAttributeValue(this XmlNode input, string name, string value)
         {
-            XmlAttribute attribute = null;
-
-            attribute = input.Attributes[name];
+            XmlAttribute attribute = input.Attributes[name];
 
             if (attribute == null)
             {
@@ -331,9 +325,7 @@ namespace Kit.Helpers
 
         public static void SetAttributeValue(this XmlNode input, string name, Guid? value)
         {
-            XmlAttribute attribute = null;
-
-            attribute = input.Attributes[name];
+            XmlAttribute attribute = input.Attributes[name];
 
             if (attribute == null)
             {
@@ -607,7 +599,7 @@ namespace Kit.Helpers
             if (!dt.HasValue)
                 return string.Empty;
 
-            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+            return dt.Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static string ToStringSoutXML(this DateTime dt)
@@ -621,7 +613,7 @@ namespace Kit.Helpers
             if (!dt.HasValue)
                 return string.Empty;
 
-            return (dt ?? DateTime.UtcNow).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            return dt.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
         #endregion
 
@@ -632,7 +624,7 @@ namespace Kit.Helpers
             // A missing element gives "" through GetValue, which fails to parse, so absence and
             // unparsable text both return double.MinValue rather than 0. Callers must test for
             // that sentinel.
-            if (double.TryParse(input.GetValue(name), NumberStyles.Any, ci.NumberFormat, out ret)) return ret;
+            if (double.TryParse(input.GetValue(name), NumberStyles.Any, _englishCulture.NumberFormat, out ret)) return ret;
 
             return Double.MinValue;
         }
@@ -641,7 +633,7 @@ namespace Kit.Helpers
         {
             double ret;
 
-            if (double.TryParse(input.InnerText, NumberStyles.Any, ci.NumberFormat, out ret)) return ret;
+            if (double.TryParse(input.InnerText, NumberStyles.Any, _englishCulture.NumberFormat, out ret)) return ret;
 
             return Double.MinValue;
         }
@@ -743,9 +735,7 @@ namespace Kit.Helpers
 
             itemLog.ValueNew = value?.ToString() ?? string.Empty;
 
-            XmlAttribute attribute = null;
-
-            attribute = input.Attributes[name];
+            XmlAttribute attribute = input.Attributes[name];
 
             // ValueOld is read only from an existing attribute. When the attribute is created,
             // ValueOld keeps whatever the passed log held, which is null for a new log. Absent

@@ -34,9 +34,8 @@ namespace Kit.Helpers
         public static TModel FillLayoutModel<TModel>(this Controller controller, TModel model)
             where TModel : LayoutModel
         {
-            var m = (LayoutModel)model;
-            if (m == null) return model;
-            m.Fill(controller.HttpContext, controller.ControllerContext);
+            if (model == null) return model;
+            model.Fill(controller.HttpContext, controller.ControllerContext);
             return model;
         }
 

@@ -42,10 +42,10 @@ public class SqlHelper
     {
         List<KeyValuePair<string, object>> result = new List<KeyValuePair<string, object>>();
         if (@params.IsNullOrEmpty()) return result;
-        @params.ForEach(_param =>
+        @params.ForEach(param =>
                         {
-                            string key = "_" + Translator.TranslateMemberName(_param.Key.Remove(" ").Trim("@_".ToCharArray()));
-                            result.Add(new KeyValuePair<string, object>(key, _param.Value));
+                            string key = "_" + Translator.TranslateMemberName(param.Key.Remove(" ").Trim("@_".ToCharArray()));
+                            result.Add(new KeyValuePair<string, object>(key, param.Value));
                         });
 
         return result;
@@ -109,7 +109,6 @@ public class SqlHelper
         // The command text goes through the same translation as type names, so a procedure name is
         // snake-cased unless strict syntax is requested.
         string sqlCommand = TranslateName(requestParams.CommandText, requestParams.WithStrictSyntax);
-        var prevValueIsNotNull = requestParams.Parameters != null && requestParams.Parameters.Count() > 0;
         IEnumerable<KeyValuePair<string, object>> parameters = UpdateParamNames(requestParams.Parameters);
 
         // These checks throw before any connection object is created.
@@ -229,11 +228,11 @@ public class SqlHelper
                 using (IDataReader reader = command.ExecuteReader())
                 {
                     //If the first value is refcursor
-                    string value = reader.GetDataTypeName(0);
+                    string firstColumnType = reader.GetDataTypeName(0);
 
                     // A function that returns refcursors yields rows of cursor names instead of
                     // data.
-                    if (value == "refcursor")
+                    if (firstColumnType == "refcursor")
                     {
                         ProcessForCursors(reader, command, requestParams.Converters, selectResult, extraSelectType);
                     }

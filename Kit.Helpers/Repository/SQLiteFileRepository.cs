@@ -112,7 +112,7 @@ namespace Kit.Helpers.Repository
         public IFileContent GetContentDataDefault()
         {
             FileContentSqlite fileContent = CreateTempFile();
-            _sqLiteVersionService.AppendType(fileContent,"sqlite_all");
+            _sqLiteVersionService.AppendType(fileContent, FileTypeKeys.SQLiteAll);
             _sqLiteVersionService.AppendType(fileContent, _fileTypeKey);
             _sqLiteVersionService.UpdateByTypes(fileContent);
             return fileContent;

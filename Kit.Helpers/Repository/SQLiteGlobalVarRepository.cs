@@ -32,13 +32,12 @@ namespace Kit.Helpers.Repository
 
         public string Get(FileContentSqlite fileContentSqlite, string key)
         {
-            string result = fileContentSqlite.ConnectionString
+            return fileContentSqlite.ConnectionString
                 .PrepareExecute(_createIfNotExists + _getByKey)
                 .AsSqlText()
                 .WithStrictSyntax()
                 .AddParameter("key", key)
                 .ExecuteScalar<string>();
-            return result;
         }
 
         public void Set(FileContentSqlite fileContentSqlite, string key, string value)
@@ -46,14 +45,14 @@ namespace Kit.Helpers.Repository
             // A blank value deletes the key without storing anything. For example, Set(f, "a", "
             // ") leaves no row for "a". Turning the value into null keeps AddParameterIfNotNull
             // from adding a :value parameter that the delete-only command does not use.
-            string commandTest = _createIfNotExists + _deleteByKey;
+            string commandText = _createIfNotExists + _deleteByKey;
             if (!string.IsNullOrWhiteSpace(value))
-                commandTest += _setByKey;
+                commandText += _setByKey;
             else
                 value = null;
 
             fileContentSqlite.ConnectionString
-                .PrepareExecute(commandTest)
+                .PrepareExecute(commandText)
                 .AsSqlText()
                 .WithStrictSyntax()
                 .AddParameter("key", key)

@@ -52,12 +52,12 @@ namespace Kit.Helpers.Routes
         {
             // Takes the name from the generic type, not from the lambda, so the route always
             // targets TController even if the selected method is inherited.
-            var ControllerName = typeof(TController).Name;
+            var controllerName = typeof(TController).Name;
             // Removes a trailing "Controller" in any letter case, e.g. "HomeController" (14 chars)
             // keeps the first 14 - 10 = 4 chars, giving "Home". The length check keeps a type
             // named exactly "Controller" unchanged instead of reducing it to an empty string.
-            if (ControllerName.EndsWith(nameof(Controller), StringComparison.OrdinalIgnoreCase) && ControllerName.Length > nameof(Controller).Length)
-                ControllerName = ControllerName.Remove(ControllerName.Length - nameof(Controller).Length, nameof(Controller).Length);
+            if (controllerName.EndsWith(nameof(Controller), StringComparison.OrdinalIgnoreCase) && controllerName.Length > nameof(Controller).Length)
+                controllerName = controllerName.Remove(controllerName.Length - nameof(Controller).Length, nameof(Controller).Length);
 
             // Relies on the tree the compiler builds for a method-group conversion such as c =>
             // c.Index: a conversion whose operand is a CreateDelegate call made on a constant
@@ -74,7 +74,7 @@ namespace Kit.Helpers.Routes
             // The GUID makes every route name unique. Registering the same action twice, or two
             // overloads named alike, gives names such as "Home_Index_<guid1>" and
             // "Home_Index_<guid2>" rather than a name clash.
-            _routes.Add(_routeTable.AddRoute($"{ControllerName}_{name}_{Guid.NewGuid()}", url, ControllerName, name, methodInfo));
+            _routes.Add(_routeTable.AddRoute($"{controllerName}_{name}_{Guid.NewGuid()}", url, controllerName, name, methodInfo));
         }
 
         /// <summary>

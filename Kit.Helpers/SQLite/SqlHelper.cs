@@ -73,10 +73,10 @@ namespace Kit.Helpers.SQLite {
             var result = new List<KeyValuePair<string, object>>();
             if (requestParams.Parameters.IsNullOrEmpty()) return result;
 
-            requestParams.Parameters.ForEach(_param => {
-                var name = ":" + (requestParams.WithStrictSyntax ? _param.Key : Translator.TranslateMemberName(_param.Key.Remove(" ").Trim('@', '_')));
+            requestParams.Parameters.ForEach(param => {
+                var name = ":" + (requestParams.WithStrictSyntax ? param.Key : Translator.TranslateMemberName(param.Key.Remove(" ").Trim('@', '_')));
 
-                result.Add(new KeyValuePair<string, object>(name, _param.Value));
+                result.Add(new KeyValuePair<string, object>(name, param.Value));
 
                 });
 
@@ -335,11 +335,9 @@ namespace Kit.Helpers.SQLite {
             }
             else
             {
-                var ret = requestParams.CommandText.Remove("[").Remove("]").Split('.')
+                return requestParams.CommandText.Remove("[").Remove("]").Split('.')
                                .Select(x => Translator.TranslateMemberName(x))
                                .Join("_");
-
-                return ret;
             }
             }
 
@@ -401,7 +399,7 @@ namespace Kit.Helpers.SQLite {
             {
             return _lockService.Lock(requestParams.ConnectionString.Value, () =>
             {
-                var disposeConn = !(requestParams.ConnectionString.DatabaseConnection is SqliteConnection sqlCon);
+                var disposeConn = !(requestParams.ConnectionString.DatabaseConnection is SqliteConnection);
                 var conn = disposeConn ? CreateConnection(requestParams.ConnectionString) : (SqliteConnection)requestParams.ConnectionString.DatabaseConnection!;
                 
                 try

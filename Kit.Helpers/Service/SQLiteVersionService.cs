@@ -83,7 +83,6 @@ namespace Kit.Helpers.Service
                 while (item != null);
             }
             );
-            fileVersionInfos = _fileVersionRepository.Select(fileContentSqlite);
             return isUpdated;
         }
 

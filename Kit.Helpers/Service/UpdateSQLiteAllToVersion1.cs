@@ -19,7 +19,7 @@ create table procedures (
     text text not null
 );
 ";
-        public override string FileTypeKey => "sqlite_all";
+        public override string FileTypeKey => FileTypeKeys.SQLiteAll;
         public override int OldVersion => 0;
 
         

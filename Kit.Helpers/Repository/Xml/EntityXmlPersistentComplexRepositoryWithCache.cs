@@ -79,8 +79,7 @@ namespace Kit.Helpers.Repository.Xml
         /// </summary>
         public TEntity Get1(XmlNode xmlNode, TKey key)
         {
-            var entity = ConvertToEntity(xmlNode);
-            return entity;
+            return ConvertToEntity(xmlNode);
         }
         #endregion get
     }

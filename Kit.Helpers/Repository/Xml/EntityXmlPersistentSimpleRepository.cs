@@ -150,7 +150,7 @@ public abstract class EntityXmlPersistentSimpleRepository<TEntity, TKey, TFilter
         if (items.Count == 0)
         {
             items = db.SelectNodes(path + "[@guid=\"" + key.ToString().ToUpper() + "\"]");
-        };
+        }
         return items;
     }
 
@@ -199,7 +199,7 @@ public abstract class EntityXmlPersistentSimpleRepository<TEntity, TKey, TFilter
         var x = Expression.Parameter(typeof(XmlNode), "x");
         var equalExpr = Expression.Equal(
             Expression.Property(Expression.Call(Expression.Property(x, typeof(XmlNode).GetMethod("get_Attributes")), typeof(XmlAttributeCollection).GetMethod("get_ItemOf", new[] { typeof(string) }), Expression.Constant("guid", typeof(string))), typeof(XmlNode).GetMethod("get_InnerText")),
-            Expression.Call(Expression.Constant(new { key = key }.key, typeof(TKey)), typeof(object).GetMethod("ToString"))
+            Expression.Call(Expression.Constant(key, typeof(TKey)), typeof(object).GetMethod("ToString"))
             );
 
         return Expression.Lambda<Func<XmlNode, bool>>(equalExpr, x);
