@@ -1,43 +1,34 @@
 /*
- * Filter contracts that supply a content key plus a root or item key, row version read, write and
- * increment on XML nodes, and the outcome codes of an update.
+ * Key contracts for XML-persisted entities, and a repository that reads entities from a loaded
+ * document and inserts them under a node.
  */
 using System.Xml;
 
 namespace Kit.Helpers.Repository.Xml;
-
-public interface IXmlFilter<out TContentKey, out TKey>
+public interface IPersistentXmlKey<out TKey>
 {
-    TKey GetRootKey();
-    TContentKey GetXmlContentKey();
-}
-public interface IXmlSimpleFilter<out TContentKey, out TKey>
-{
-    TKey GetKey();
-    TContentKey GetXmlContentKey();
+    string ElementName { get; set; }
+    TKey PersistentXmlRootKey { get; }
 }
 
+public interface IPersistentKey<out TKey>
+{
+    TKey PersistentKey { get; }
+}
 
 /// <summary>
-/// Extends the simple filter with a root key, so a single filter addresses both an item and its
-/// root.
+/// Репозиторий, хранящий документы т. типов в XML.
 /// </summary>
-public interface IXmlComplexFilter<out TContentKey, out TRootKey, out TKey> : IXmlSimpleFilter<TContentKey, TKey>
+/// <typeparam name="TKey">Тип ключа.</typeparam>
+/// <typeparam name="TEntity">Тип сущности.</typeparam>
+/// <typeparam name="TFilter"></typeparam>
+/// <typeparam name="TContextKey"></typeparam>
+public interface IPersistentXmlRepository<TEntity, TKey, in TFilter, in TContextKey> : ISelectXmlRepository<TEntity, TFilter>
 {
-    TRootKey RootKeyId();
-}
-
-public interface IRowVersionRepository
-{
-    int GetRowVersion(XmlNode xmlNode);
-    void SetRowVersion(XmlNode xmlNode, int newVersionId);
-    int IncreaseRowVersion(XmlNode xmlNode);
-}
-
-public enum UpdateStatuses
-{
-    Ok = 1,
-    DocumentRowVersionNotChecked = 2,
-    RowVersionNotChecked = 3,
-    Cancel = 4
+    TEntity Get(XmlDocument db, TKey key);
+    /// <summary>
+    /// Takes XmlNode, so entities can be inserted under any element; an XmlDocument is itself an
+    /// XmlNode.
+    /// </summary>
+    TKey Insert(XmlNode db, TEntity entity);
 }
