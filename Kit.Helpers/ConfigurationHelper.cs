@@ -12,7 +12,7 @@ namespace Kit.Helpers
         readonly string _prefix;
         readonly IConfiguration _configuration;
 
-        public ConfigurationHelper(IConfiguration configuration) : this(configuration, string.Empty) { _configuration = configuration; }
+        public ConfigurationHelper(IConfiguration configuration) : this(configuration, string.Empty) { }
 
         public ConfigurationHelper(IConfiguration configuration, string prefix)
         {

@@ -42,7 +42,7 @@ public interface ISqlHelperFluent
 #endregion ISqlHelperFluent
 
 
-#region ISqlHelperFluent
+#region ISqlHelperFluent<TEntity>
 public interface ISqlHelperFluent<TEntity>
 {
     ISqlHelperFluent<TEntity> AsStoredProcedure();
@@ -72,4 +72,4 @@ public interface ISqlHelperFluent<TEntity>
     IEnumerableWithPage<TEntity> ExecuteSelectManyWithPage();
     IEnumerableWithOffer<TEntity> ExecuteSelectManyWithOffer();
 }
-#endregion ISqlHelperFluent
+#endregion ISqlHelperFluent<TEntity>
